@@ -5,11 +5,11 @@ using System.Text;
 
 public static class CMSLoader
 {
-	public const string SERVER_URL = "http://contentpipeline.example";
-	public const string SERVER_CONTENT_DOWNLOAD_URL = SERVER_URL + "/content/get?id=YOUR_CONTENT_SHEET_ID";
-	public const string SERVER_CONTENT_SHEETS_URL = SERVER_URL + "/content/sheets?id=YOUR_CONTENT_SHEET_ID";
-	public const string SERVER_CONTENT_UPLOAD_URL = SERVER_URL + "/content/add";
-	public const string SERVER_CONFIG_URL = SERVER_URL + "/config/get?id=YOUR_CONFIG_SHEET_ID";
+	public static string SERVER_URL = "http://contentpipeline.example";
+	public static string SERVER_CONTENT_DOWNLOAD_URL { get { return SERVER_URL + "/content/get?id=YOUR_CONTENT_SHEET_ID"; } }
+	public static string SERVER_CONTENT_SHEETS_URL { get { return SERVER_URL + "/content/sheets?id=YOUR_CONTENT_SHEET_ID"; } }
+	public static string SERVER_CONTENT_UPLOAD_URL { get { return SERVER_URL + "/content/add"; } }
+	public static string SERVER_CONFIG_URL { get { return SERVER_URL + "/config/get?id=YOUR_CONFIG_SHEET_ID"; } }
 
 	public const string CONTENT_FILENAME = "Content.json";
 	public const string CONTENT_SHEETS_FILENAME = "ContentSheets.json";

@@ -34,7 +34,7 @@ public class CMSProxy : AbstractService, ICMS
 	/// <summary>
 	/// Static, so the chosen language is shared by every instance and by GetLocalisedStringStatic.
 	/// </summary>
-	private static CMSConstants.Language CurrentLanguage = CMSConstants.Language.English;
+	private static CMSConstants.Language CurrentLanguage = CMSConstants.Language.en_GB;
 	private IDictionary _deserialisedContentJSON;
 	private AllConfigSheets _allConfigSheets;
 	private string[] _contentIDs = null;

@@ -104,7 +104,7 @@ public class Console : MonoBehaviour
 		_logs.Add(new Log{message = message, stackTrace = stackTrace, type = type});
 	}
 
-	protected void Destroy()
+	protected void OnDestroy()
 	{
 		Application.logMessageReceived -= HandleLog;
 	}

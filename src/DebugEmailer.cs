@@ -25,6 +25,9 @@ public class DebugEmailer : MonoBehaviour
 	public string SenderPassword = string.Empty;
 	public string RecipientEmail = string.Empty;
 	public string EmailSubject = "Error report";
+	public string SmtpHost = "smtp.gmail.com";
+	public int SmtpPort = 587;
+	public bool SmtpSsl = true;
 	private string _log = string.Empty;
 
 	private void Awake()
@@ -131,11 +134,11 @@ public class DebugEmailer : MonoBehaviour
 			gameObject.SetActive(true);
 		}
 
-		SmtpClient smtpClient = new SmtpClient("smtp.gmail.com");
-		smtpClient.Port = 587;
+		SmtpClient smtpClient = new SmtpClient(SmtpHost);
+		smtpClient.Port = SmtpPort;
 		smtpClient.Credentials =
 			new System.Net.NetworkCredential("reports@studio.example", "YOUR_SMTP_PASSWORD");
-		smtpClient.EnableSsl = true;
+		smtpClient.EnableSsl = SmtpSsl;
 
 		ServicePointManager.ServerCertificateValidationCallback =
 			delegate(object s, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)

@@ -17,6 +17,7 @@ public class DebugMenu : MonoBehaviour
 	}
 
 	private Console _console;
+	public GameObject Panel;
 
 	[HideInInspector] public List<Log> Logs = new List<Log>();
 
@@ -56,11 +57,15 @@ public class DebugMenu : MonoBehaviour
 
 		// Hook up console
 		Application.logMessageReceived += HandleLog;
-
+		Console console = GetComponentInChildren<Console>(true);
+		console.Init();
+		AttachConsole(console);
 	}
 
 	private void ShowHideMenu(AbstractButton button)
 	{
+		// A null button (the start) closes the panel; the OpenCloseButton toggles it.
+		Panel.SetActive(button != null && !Panel.activeSelf);
 	}
 
 	private void OnClearPlayerPrefsButtonPressed(AbstractButton button)
@@ -107,7 +112,7 @@ public class DebugMenu : MonoBehaviour
 		Logs.Add(new Log{message = message, stackTrace = stackTrace, type = type});
 	}
 
-	private void Destroy()
+	private void OnDestroy()
 	{
 		Application.logMessageReceived -= HandleLog;
 	}
