@@ -133,25 +133,19 @@ public class Commands
 	/// </summary>
 	private string Click(string name)
 	{
-		List<GameObject> roots = new List<GameObject>();
 		ViewManager manager = UnityEngine.Object.FindObjectOfType<ViewManager>();
-		if (manager != null)
-		{
-			for (int i = manager.OpenOverlays.Count - 1; i >= 0; i--)
-			{
-				roots.Add(manager.OpenOverlays[i].gameObject);
-			}
-			if (manager.CurrentView != null)
-			{
-				roots.Add(manager.CurrentView.gameObject);
-			}
-		}
+		List<AbstractView> views = new List<AbstractView>(manager.OpenOverlays);
+		views.Reverse();
+		views.Add(manager.CurrentView);
 		List<Button> buttons = new List<Button>();
 		List<Toggle> toggles = new List<Toggle>();
-		foreach (GameObject root in roots)
+		foreach (AbstractView view in views)
 		{
-			buttons.AddRange(root.GetComponentsInChildren<Button>());
-			toggles.AddRange(root.GetComponentsInChildren<Toggle>());
+			if (view != null)
+			{
+				buttons.AddRange(view.GetComponentsInChildren<Button>());
+				toggles.AddRange(view.GetComponentsInChildren<Toggle>());
+			}
 		}
 		buttons.AddRange(UnityEngine.Object.FindObjectsOfType<Button>());
 		toggles.AddRange(UnityEngine.Object.FindObjectsOfType<Toggle>());
@@ -181,21 +175,18 @@ public class Commands
 	{
 		StringBuilder screen = new StringBuilder();
 		ViewManager manager = UnityEngine.Object.FindObjectOfType<ViewManager>();
-		if (manager != null && manager.CurrentView != null)
+		if (manager.CurrentView != null)
 		{
-			Describe(screen, "view " + manager.CurrentView.name, manager.CurrentView.transform);
+			Section(screen, "view " + manager.CurrentView.name, manager.CurrentView.transform);
 		}
-		if (manager != null)
+		foreach (AbstractView overlay in manager.OpenOverlays)
 		{
-			foreach (AbstractView overlay in manager.OpenOverlays)
-			{
-				Describe(screen, "overlay " + overlay.name, overlay.transform);
-			}
+			Section(screen, "overlay " + overlay.name, overlay.transform);
 		}
 		DebugMenu menu = UnityEngine.Object.FindObjectOfType<DebugMenu>();
 		if (menu != null)
 		{
-			Describe(screen, "debug menu", menu.transform);
+			Section(screen, "debug menu", menu.transform);
 		}
 
 		int count = 0, resistant = 0;
@@ -215,23 +206,37 @@ public class Commands
 		return screen.Append("dish: " + count + " bacteria, " + resistant + " resistant").ToString();
 	}
 
-	private static void Describe(StringBuilder screen, string title, Transform root)
+	private static void Section(StringBuilder screen, string title, Transform root)
 	{
 		screen.AppendLine(title);
-		Walk(screen, root);
+		Walk(screen, root, -root.localPosition);
 	}
 
 	/// <summary>
-	/// Active objects, skipping faded-out or zero-scaled ones: buttons with their label, toggles,
+	/// Active objects, skipping faded-out or zero-scaled ones and leaving out off-screen ones (by
+	/// their offset from the view's centre in screen units): buttons with their label, toggles,
 	/// sliders and texts.
 	/// </summary>
-	private static void Walk(StringBuilder screen, Transform t)
+	private static void Walk(StringBuilder screen, Transform t, Vector3 offset)
 	{
 		CanvasGroup group = t.GetComponent<CanvasGroup>();
 		if (!t.gameObject.activeSelf || (group != null && group.alpha <= 0f) || t.localScale.x == 0f || t.localScale.y == 0f)
 		{
 			return;
 		}
+		offset += t.localPosition;
+		if (Mathf.Abs(offset.x) <= UnityEngine.Screen.width / 2f && Mathf.Abs(offset.y) <= UnityEngine.Screen.height / 2f)
+		{
+			Describe(screen, t);
+		}
+		foreach (Transform child in t)
+		{
+			Walk(screen, child, offset);
+		}
+	}
+
+	private static void Describe(StringBuilder screen, Transform t)
+	{
 		Button button = t.GetComponent<Button>();
 		Toggle toggle = t.GetComponent<Toggle>();
 		Slider slider = t.GetComponent<Slider>();
@@ -252,10 +257,6 @@ public class Commands
 		else if (text != null && text.text.Length > 0 && text.color.a > 0f && (t.parent == null || t.parent.GetComponent<Button>() == null))
 		{
 			screen.AppendLine("  " + t.name + ": " + OneLine(text.text));
-		}
-		foreach (Transform child in t)
-		{
-			Walk(screen, child);
 		}
 	}
 

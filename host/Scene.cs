@@ -16,24 +16,14 @@ public static class Scene
 {
 	public static void Build(HostOptions options)
 	{
-		List<AbstractView> views = new List<AbstractView>();
-		List<BaseBacteria> bacteria = new List<BaseBacteria>();
+		List<AbstractView> views;
+		List<BaseBacteria> bacteria;
 		GameObject ring;
 		Engine.CreatingPrefabs = true;
 		try
 		{
-			views.Add(Root<LoadingView>());
-			views.Add(GameView());
-			views.Add(MainMenu());
-			views.Add(PauseView());
-			views.Add(HelpView());
-			views.Add(AboutThePrizeView());
-			views.Add(AreYouSurePopup());
-			views.Add(ErrorPopup());
-			views.Add(GameOverView());
-			views.Add(ResultsView());
-			bacteria.Add(Bacteria<RedBacteria, CircleBacteriaDisplay>("CircleBacteria", 0.6f, 0.6f).GetComponent<BaseBacteria>());
-			bacteria.Add(Bacteria<GreenBacteria, RodBacteriaDisplay>("RodBacteria", 0.5f, 0.7f).GetComponent<BaseBacteria>());
+			views = new List<AbstractView> { Root<LoadingView>(), GameView(), MainMenu(), PauseView(), HelpView(), AboutThePrizeView(), AreYouSurePopup(), ErrorPopup(), GameOverView(), ResultsView() };
+			bacteria = new List<BaseBacteria> { Bacteria<RedBacteria, CircleBacteriaDisplay>("CircleBacteria", 0.6f, 0.6f), Bacteria<GreenBacteria, RodBacteriaDisplay>("RodBacteria", 0.5f, 0.7f) };
 			ring = new GameObject("AntibioticRing", typeof(AntibioticRing), typeof(SpriteRenderer));
 			ring.GetComponent<SpriteRenderer>().sprite = new Sprite { name = "Ring" };
 		}
@@ -317,7 +307,7 @@ public static class Scene
 
 	// ---- other prefabs ----
 
-	private static GameObject Bacteria<TBacteria, TDisplay>(string name, float width, float height) where TBacteria : BaseBacteria where TDisplay : BacteriaDisplay
+	private static BaseBacteria Bacteria<TBacteria, TDisplay>(string name, float width, float height) where TBacteria : BaseBacteria where TDisplay : BacteriaDisplay
 	{
 		GameObject go = new GameObject(name, typeof(TBacteria), typeof(TDisplay), typeof(CircleCollider2D));
 		BaseBacteria bacteria = go.GetComponent<BaseBacteria>();
@@ -345,7 +335,7 @@ public static class Scene
 		GameObject normal = Child(shape, "Normal", typeof(SpriteRenderer));
 		normal.GetComponent<SpriteRenderer>().sprite = new Sprite { name = name + "Normal" };
 		Child(normal.transform, "PopFX", typeof(ParticleSystem)).GetComponent<ParticleSystem>().startLifetime = 0.5f;
-		return go;
+		return bacteria;
 	}
 
 	// ---- helpers ----

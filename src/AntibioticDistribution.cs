@@ -111,11 +111,10 @@ public class AntibioticDistribution : ManagedMonoBehaviour {
 	/// <param name="radius">Radius.</param>
 	public void InputPressed(Vector2 position, float radius){
         Brararia.Services.Engine.InputUsed();
+        _antibioticStartPosition = position;
         if (AppConfig.RECORD_PLAY)
         {
             JSONObject record = new JSONObject(JSONObject.Type.OBJECT);
-            // Recorded before position is assigned, so these fields hold the press position set by
-            // HandleInputPressed, not the argument.
             record.AddField("x", _antibioticStartPosition.x);
             record.AddField("y", _antibioticStartPosition.y);
             record.AddField("r", 0);
@@ -124,7 +123,6 @@ public class AntibioticDistribution : ManagedMonoBehaviour {
             // entries in order for replay.
             _record.Add(_record.Count.ToString(), record.Print(false));
         }
-        _antibioticStartPosition = position;
 		
 		// Fraction of supply already used at the moment of pressing; growth is measured from this
 		// point.

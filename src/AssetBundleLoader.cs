@@ -142,6 +142,11 @@ public class AssetBundleLoader : AbstractStartupObject {
     private IEnumerator LoadAllBundles() {
         List<Object[]> objs = new List<Object[]>();
 
+        // Waits for the bundles Setup is still loading, so all of them are preloaded.
+        while (_bundles > 0) {
+            yield return null;
+        }
+
         foreach (KeyValuePair<string, AssetBundle> kvp in _loadedBundles) {
             string[] assetNames = kvp.Value.GetAllAssetNames();
             Object[] o = new Object[assetNames.Length];

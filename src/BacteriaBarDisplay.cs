@@ -55,12 +55,10 @@ public class BacteriaBarDisplay : BarDisplay
 					AnimateBar (Brararia.Services.Config.flashSpeedTierTwo);
 				}
 			} else if (Percent >= Brararia.Services.Config.percentAtWhichToFlashBacteriaBarTierOne) {
-				if(_animatingTierTwo)
-				{
-					Brararia.Services.Audio.LowerBackgroundInensity();
-				}
 				if(!_animatingTierOne)
 				{
+					// From any layer, down from a higher tier or up from below, tier one plays the first layer.
+					Brararia.Services.Audio.ResetBackgroundInensity();
 					Brararia.Services.Audio.IncreaseBackgroundInensity();
 					_animatingTierOne = true;
 					_animatingTierTwo = false;

@@ -338,6 +338,12 @@ public class BacteriaManager : ManagedMonoBehaviour
         // Overlap checks use the ID to skip comparing a bacterium with itself.
         b.ID = ++_bacteriaID;
         b.Health = health;
+        // Neighbours drop their free points inside a new clone once its position, rectangle and ID
+        // are set.
+        if (clone)
+        {
+            UpdateOverlapsOnNewGrownBacteria (b);
+        }
 
         if (_bacteriaGroupedByType.ContainsKey (id))
         {
@@ -442,7 +448,6 @@ public class BacteriaManager : ManagedMonoBehaviour
         b1.SpawnPosition = b2.Position;
         b1.BacteriaColor = b2.BacteriaColor;
         b1.OriginalColor = b2.OriginalColor;
-        UpdateOverlapsOnNewGrownBacteria (b1);
         if (AppConfig.DRAW_VISUALS && b2.Display && b2.Display.Shape)
         {
             b1.SpawnRotation = b2.Display.Shape.localRotation.eulerAngles;
@@ -839,7 +844,7 @@ public class BacteriaManager : ManagedMonoBehaviour
 
     /// <summary>
     /// Removes every bacterium silently, then sweeps any child BaseBacteria still attached and
-    /// destroys it too, then resets both collections.
+    /// destroys it too, then resets both collections and the death queue.
     /// </summary>
     public override void Destroy ()
     {   // Destroy all bacteria
@@ -861,6 +866,10 @@ public class BacteriaManager : ManagedMonoBehaviour
 
         _bacteriaGroupedByType = new Dictionary<int, List<BaseBacteria>> ();
         _allBacteria = new List<BaseBacteria> ();
+        // Queued deaths were destroyed by the sweep above; left queued, they would later destroy
+        // their objects again after the pool has reused them.
+        _deathQueue.Clear ();
+        _removeFromQueue = false;
     }
 
     /// <summary>

@@ -34,6 +34,7 @@ public class BotTester : AbstractStartupObject
 		_gameRunning	= false;
 		if( _antibiotics != null )
 			_antibiotics.InputReleased();
+		_pressing		= false;
 		// Stopping by string name only works because the coroutine was also started by string
 		// name.
 		StopCoroutine( "BotInput" );

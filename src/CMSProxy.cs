@@ -90,9 +90,7 @@ public class CMSProxy : AbstractService, ICMS
 						_allConfigSheets.Levels = LoadListFromJSON<LevelVO>(subSheetJSON);
 						break;
 					
-					// Only a key spelled exactly like this case string is loaded, and keys
-					// matching no case are ignored.
-					case "Achievemnts": 
+					case "Achievements": 
 						_allConfigSheets.Achievements = LoadListFromJSON<AchievementsVO>(subSheetJSON);
 						break;
 					

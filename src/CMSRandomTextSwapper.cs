@@ -57,9 +57,7 @@ public class CMSRandomTextSwapper : MonoBehaviour
 		int endIndex = startIndex+int.Parse(sender.GetLocalisedString(RandomEnd)) - 1;
 
 		int length = endIndex - startIndex;
-		// Random.Range with ints excludes the maximum, so with a count of 5 the length is 4 and
-		// the picks are offsets 0 to 3.
-		int rand = Random.Range(0, length);
+		int rand = Random.Range(0, length + 1);
 		return list[startIndex + rand];
 	}
 }

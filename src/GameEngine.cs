@@ -313,10 +313,15 @@ public class GameEngine : MonoBehaviour
 
     private void PlayGame()
     {
-        // In playback, starting strains come from the recorded spawn frames, not from this spawn.
+        // In playback, starting strains come from the recorded spawn frames, not from this spawn;
+        // those of frame 0 are played here, as the loop counts the frame up before it plays spawns.
         if (!_playbackMode)
         {
             CreateStartingBacteria();
+        }
+        else
+        {
+            UpdateBacteriaTimes();
         }
 
         _playingTutorial = false;
@@ -692,6 +697,9 @@ public class GameEngine : MonoBehaviour
     {
         if (_playingTutorial)
         {
+            // The forced press is done once it kills, so a press held on past the step kills nothing
+            // more.
+            _tutorialForceTapAndHold = false;
             _tutorial.BacteriKilled();
         }
 

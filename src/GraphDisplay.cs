@@ -92,7 +92,7 @@ public class GraphDisplay : MonoBehaviour
 					{	
 						prevYPoints[prevIndex] += Mathf.Abs(0);
 
-						var point = new Vector2(xPos, prevYPoint + yPos);
+						var point = new Vector2(xPos, GraphStarty + 1f + (GraphHeight * prevYPoint));
 						points.Add(point);
 					}
 					xPos += _deltaX;

@@ -147,8 +147,6 @@ public class StatTracker : AbstractService {
             statObject.UsedAntibiotic = true;
             _stats.Add (month, statObject);
         }
-
-        _antibioticsCreated++;
     }
 
     public void TrackBacteriaDestroyed() {

@@ -55,7 +55,7 @@ namespace MeshTools
 				merge.Add(new Vector2(x, y));
 			}
 
-			Mesh2D.Instance.ReBuild (shape.BuiltGameObject, merge, completed, shape.Col);
+			Mesh2D.Instance.ReBuild (shape.BuiltGameObject, merge.ConvertAll(p => p - (Vector2)shape.BuiltGameObject.transform.position), completed, shape.Col);
 
 			return merge;
 		}
@@ -120,7 +120,7 @@ namespace MeshTools
 				// splits the shape, become new objects.
 				if(m == 0)
 				{
-					Mesh2D.Instance.ReBuild (shape.BuiltGameObject, merge, completed, shape.Col);
+					Mesh2D.Instance.ReBuild (shape.BuiltGameObject, merge.ConvertAll(p => p - (Vector2)shape.BuiltGameObject.transform.position), completed, shape.Col);
 				} 
 				else
 				{

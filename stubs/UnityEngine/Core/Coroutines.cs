@@ -32,6 +32,7 @@ namespace UnityEngine
 		internal float _resume;
 		internal int _frame;
 		internal bool _done;
+		internal bool _running;
 
 		internal Coroutine() { }
 	}

@@ -331,11 +331,13 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Ends the coroutine; a stopped one's iterators are disposed, so their finally blocks run.</summary>
+		/// <summary>Ends the coroutine; a stopped one's iterators are disposed, so their finally blocks run.
+		/// One stopped from inside its own step (e.g. by deactivating its object) finishes that step first, as in the engine.</summary>
 		static void Finish( Coroutine c )
 		{
 			c._done = true;
 			_coroutines.Remove( c );
+			if( c._running ) return;
 			while( c._stack.Count > 0 )
 			{
 				IDisposable d = c._stack.Pop() as IDisposable;
@@ -373,6 +375,7 @@ namespace UnityEngine
 			{
 				IEnumerator top = c._stack.Peek();
 				bool more;
+				c._running = true;
 				try
 				{
 					more = top.MoveNext();
@@ -380,10 +383,18 @@ namespace UnityEngine
 				catch( Exception e )
 				{
 					Debug.LogException( e );
+					more = false;
+					c._done = true;
+				}
+				finally
+				{
+					c._running = false;
+				}
+				if( c._done )
+				{
 					Finish( c );
 					return;
 				}
-				if( c._done ) return;
 				if( !more )
 				{
 					c._stack.Pop();
@@ -398,7 +409,10 @@ namespace UnityEngine
 				if( yielded is IEnumerator )
 				{
 					c._stack.Push( (IEnumerator)yielded );
-					continue;
+					// As in the engine, a yielded instruction is first checked on the next frame, even when already done.
+					if( !( yielded is CustomYieldInstruction ) ) continue;
+					c._wait = null;
+					return;
 				}
 				c._wait = yielded;
 				if( yielded is WaitForSeconds ) c._resume = Time.time + ( (WaitForSeconds)yielded )._seconds;

@@ -1,5 +1,5 @@
 // Stand-in for the engine's WWW and WWWForm: real HTTP through HttpClient on a background task; "file://" URLs and
-// plain paths are read from disk.
+// plain paths are read from disk at once.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -51,7 +51,9 @@ namespace UnityEngine
 		WWW( string url, byte[] postData, Dictionary< string, string > headers )
 		{
 			this.url = url;
-			Task.Run( () => Fetch( postData, headers ) );
+			// A local read ends at once (never awaits), so how fast frames run can't race it.
+			if( url.StartsWith( "file://", StringComparison.OrdinalIgnoreCase ) || !url.Contains( "://" ) ) Fetch( postData, headers );
+			else Task.Run( () => Fetch( postData, headers ) );
 		}
 
 		public bool isDone { get { return _done; } }
