@@ -477,12 +477,12 @@ public class GameEngine : MonoBehaviour
         {
             if (!_paused)
             {
-                // Frames match only on equality, and only one record is used per pass, so two
-                // records sharing a frame play back one per frame.
+                // One record is used per pass, once its frame is reached, so two records sharing a
+                // frame (a quick tap) play back on consecutive passes.
                 if (_playbackMode && frame < _inputPlayback.Count)
                 {
                     float time = _inputPlayback[frame].Time;
-                    if (time == _totalFrames)
+                    if (time <= _totalFrames)
                     {
                         if (_inputPlayback[frame].Released)
                         {
