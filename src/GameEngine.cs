@@ -556,11 +556,11 @@ public class GameEngine : MonoBehaviour
                 }
             }
 
-            yield return new WaitForSeconds(_deltaTime);
+            // Expected start time of the next pass, taken as the wait begins; the following pass
+            // measures its lateness against it.
+            _anticipatedFrameTime = Time.realtimeSinceStartup + _deltaTime;
 
-            // Expected start time of the next pass; the following pass measures its lateness
-            // against it.
-            _anticipatedFrameTime = Time.realtimeSinceStartup + _framesPerSecond;
+            yield return new WaitForSeconds(_deltaTime);
         }
     }
 

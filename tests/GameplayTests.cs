@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Brararia;
@@ -43,19 +44,25 @@ public class GameplayTests
 			Assert.Contains("[NewAntibioticButton]", game.Run("screen"));
 			game.Run("click NewAntibioticButton", "wait 1");
 			AssertHint(game, 10, "8 bacteria, 0");
-			game.Run(Press(Middle()), "wait 4", "release", "wait 2");
+			game.Run(Press(Middle()));
+			for (int i = 0; i < 80 && Hint(game) != Tip(11); i++)
+			{
+				game.Run("wait 0.1");
+			}
 			Assert.Equal(Tip(11), Hint(game));
-			// The normal game fills the dish and runs the clock.
-			int month = Services.Engine.GetTotalMonthsLasted();
-			game.Run("wait 6");
+			// The normal game fills the dish; quitting right after writes the saved data.
 			Assert.True(Living().Count >= 3);
-			Assert.True(Services.Engine.GetTotalMonthsLasted() > month);
+			game.Run("release", "quit");
+			Assert.Contains("\"firstPlay\": 1", File.ReadAllText(Path.Combine(save, "PlayerPrefs.json")));
 		}
 		using (Game game = new Game(save))
 		{
 			game.Run("wait 3", "click StartButton", "wait 1");
 			Assert.Null(Hint(game));
 			Assert.True(Living().Count > 1);
+			int month = Services.Engine.GetTotalMonthsLasted();
+			game.Run("wait 6");
+			Assert.True(Services.Engine.GetTotalMonthsLasted() > month);
 			Assert.Contains("GameStarted {FirstTimePlaying=FALSE}", game.Output);
 		}
 	}
@@ -113,7 +120,7 @@ public class GameplayTests
 	{
 		using (Game game = Playing())
 		{
-			string screen = game.Run("wait 12", "screen");
+			string screen = game.Run("wait 8", "screen");
 			for (int i = 0; i < 20 && !screen.Contains("[NewAntibioticButton]"); i++)
 			{
 				screen = game.Run("wait 0.5", "screen");

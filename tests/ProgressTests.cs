@@ -33,8 +33,10 @@ public class ProgressTests
 			string before = game.Run("wait 3", "click StartButton", "wait 3", "screen");
 			Services.Engine.EventBacteriaBecameResistant += () => turned++;
 			BaseBacteria first = Living().OrderBy(b => b.ID).First();
-			int firstId = first.ID, firstHealth = first.Health, months = Services.Engine.GetTotalMonthsLasted();
+			int firstId = first.ID, firstHealth = first.Health, months = Services.Engine.GetTotalMonthsLasted(), passes = Services.Engine.GetCurrentFrame();
 			string after = game.Run("wait 80", "screen");
+			// The config's 20 passes a second, 50 to a month.
+			Assert.InRange(Services.Engine.GetCurrentFrame() - passes, 1520, 1680);
 
 			Assert.True(Dish(after)[0] > Dish(before)[0] + 30, after);
 			List<BaseBacteria> living = Living();
@@ -50,7 +52,7 @@ public class ProgressTests
 			Assert.True(Dish(after)[1] > 0 && turned > 0, after);
 			Assert.True(Number(after, "Percentage") > Number(before, "Percentage") + 10);
 			Assert.Equal(Number(before, "CurrentYear") * 12 + Number(before, "CurrentMonth") + Services.Engine.GetTotalMonthsLasted() - months, Number(after, "CurrentYear") * 12 + Number(after, "CurrentMonth"));
-			Assert.True(Services.Engine.GetTotalMonthsLasted() - months >= 20);
+			Assert.True(Services.Engine.GetTotalMonthsLasted() - months >= 30);
 		}
 	}
 

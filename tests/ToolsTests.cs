@@ -65,7 +65,8 @@ public class ToolsTests
 			Assert.Equal(Content(CMSConstants.ContentKey.copy_newGenerationTitile), Part<Text>("NewGenerationText").text);
 			Assert.True(Flashes(game, () => Part<BacteriaBarDisplay>("BacteriaBar").Skull.color.g, 1.3f) >= 1);
 			Assert.Equal(Vector3.one, Part<RectTransform>("NewGenerationDiscovered").localScale);
-			Assert.Equal("Engine:20.00 FPS", Part<Text>("EngineFPS").text);
+			// Each frame counts the engine's last wait: at 30 frames a second the 20 passes wait 0.05 s and 0.033 s in turn.
+			Assert.Matches("^Engine:23\\.3[0-9] FPS$", Part<Text>("EngineFPS").text);
 			Material glow = Part<ElectricityButton>("ElectricityButton").GetComponent<Renderer>().sharedMaterial;
 			Assert.True(Flashes(game, () => glow.GetFloat("_Strength"), 2f) >= 1);
 			Assert.Equal(Content(CMSConstants.ContentKey.copy_newGenerationTitile2), Part<Text>("NewGenerationText").text);

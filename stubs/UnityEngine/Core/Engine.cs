@@ -152,6 +152,7 @@ namespace UnityEngine
 		{
 			QuitRequested = true;
 			SendApplicationQuit();
+			PlayerPrefs.Save();
 		}
 
 		// ---- lifecycle ----
