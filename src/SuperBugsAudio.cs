@@ -17,6 +17,10 @@ public class SuperBugsAudio : AudioManager
 	public override void Setup ()
 	{
 		base.Setup ();
+
+		// The saved mutes (1 = muted) reach the mixer before anything plays.
+		MuteSFX(Services.Data.GetInt(PauseView.SFX_MUTED_KEY) == 0);
+		MuteMusic(Services.Data.GetInt(PauseView.BG_MUTED_KEY) == 0);
 		
 		Services.Engine.EventGameAllBacteriaCleared += GameServices_Engine_EventGameAllBacteriaCleared;
 		Services.Engine.EventAntibioticsUsed += GameServices_Engine_EventAntibioticUsed;

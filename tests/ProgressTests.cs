@@ -97,7 +97,10 @@ public class ProgressTests
 	[Fact]
 	public void GameEventsPlayTheirSoundsAndTheMusicFollowsTheBarAndThePause()
 	{
-		using (Game game = new Game(PlayedBefore()))
+		// A save that muted both: the mixer starts muted, and the pause toggles unmute it.
+		string save = PlayedBefore();
+		File.WriteAllText(Path.Combine(save, "PlayerPrefs.json"), "{\"Ints\":{\"firstPlay\":1,\"SFXMuted\":1,\"BGMuted\":1}}");
+		using (Game game = new Game(save))
 		{
 			SuperBugsAudio audio = UnityEngine.Object.FindObjectOfType<SuperBugsAudio>();
 			HashSet<string> heard = new HashSet<string>();
@@ -111,11 +114,15 @@ public class ProgressTests
 					}
 				}
 			};
-			game.Run("wait 3", "click StartButton", "wait 3");
+			game.Run("wait 3");
+			Assert.Equal(new[] { -80f, -80f }, Volumes(audio));
+			game.Run("click StartButton", "wait 3");
 			Assert.Equal("BackgroundMusic=1 BackgroundLevel1=0 BackgroundLevel2=0", Layers(audio));
 			Assert.Equal(new[] { 0f, 1f }, audio.BGMixer.lastWeights);
 			game.Run("click PauseButton", "wait 1");
 			Assert.Equal(new[] { 1f, 0f }, audio.BGMixer.lastWeights);
+			game.Run("click SFXToggle", "click MusicToggle");
+			Assert.Equal(new[] { 0f, 9f }, Volumes(audio));
 			game.Run("click ResumeButton", "wait 1");
 			Assert.Equal(new[] { 0f, 1f }, audio.BGMixer.lastWeights);
 
@@ -188,6 +195,14 @@ public class ProgressTests
 		string save = Game.NewFolder();
 		File.WriteAllText(Path.Combine(save, "PlayerPrefs.json"), "{\"Ints\":{\"firstPlay\":1}}");
 		return save;
+	}
+
+	private static float[] Volumes(SuperBugsAudio audio)
+	{
+		float sfx, music;
+		Assert.True(audio.BGMixer.GetFloat("SFXVolume", out sfx));
+		Assert.True(audio.BGMixer.GetFloat("BGVolume", out music));
+		return new[] { sfx, music };
 	}
 
 	private static List<BaseBacteria> Living()
