@@ -46,6 +46,8 @@ public class DebugTests
 		string served = Served();
 		Edit(Path.Combine(served, "Content.json"), "\"button_mainMenu_start\": \"Play\",", "\"button_mainMenu_start\": \"Play now\", \"reloadedKey\": \"Reloaded\",");
 		Edit(Path.Combine(served, "Config.json"), "\"antibioticSupplyAmount\": 100,", "\"antibioticSupplyAmount\": 120,");
+		Edit(Path.Combine(served, "Config.json"), "\"researchMin\": 4,", "\"researchMin\": 9,");
+		Edit(Path.Combine(served, "Config.json"), "\"researchMax\": 10,", "\"researchMax\": 9,");
 		string root = CopyOfAssets();
 		string resources = Path.Combine(root, "Assets", "Resources", "CMS");
 		string constants = Path.Combine(root, "Assets", "Scripts", "Framework", "CMS", "CMSConstants.cs");
@@ -60,6 +62,9 @@ public class DebugTests
 			Assert.Contains("\t\treloadedKey,", File.ReadAllText(constants));
 			Assert.Equal(120, Services.CMS.GetAllConfigSheetsVOs().Config.antibioticSupplyAmount);
 			Assert.Contains("\"antibioticSupplyAmount\":120", File.ReadAllText(Path.Combine(resources, "Config.json.txt")));
+			// The next game runs on the served config: its first research gap is the served 9 months.
+			PlayerPrefs.SetInt("firstPlay", 1);
+			Assert.Contains("NextResearchPointMonth: 9\n", game.Run("click OpenCloseButton", "click StartButton", "wait 1", "screen"));
 		}
 	}
 

@@ -39,6 +39,8 @@ namespace Brararia
 			// Config comes from the CMS sheets, so anything reading Services.Config must be set up
 			// after this line.
 			Config = CMS.GetAllConfigSheetsVOs().Config;
+			// A config downloaded later replaces it for every later read.
+			CMS.OnConfigDataLoaded += cms => Config = cms.GetAllConfigSheetsVOs().Config;
 
 			Engine = FindService< GameEngine > ();
 			Colours = FindService< GameColours >();
