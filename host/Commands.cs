@@ -38,6 +38,7 @@ public class Commands
 		SystemInfo.graphicsMemorySize = 2048;
 		AppConfig.RECORD_PLAY = options.Record;
 		AppConfig.AUTO_PLAY = options.Bot;
+		AppConfig.DEBUG_DRAW = options.DebugDraw;
 		CMSLoader.SERVER_URL = options.ContentServer ?? DefaultContentServer;
 		Engine.SceneLoader = () => Scene.Build(options);
 		Engine.Build(Engine.SceneLoader);
@@ -128,7 +129,7 @@ public class Commands
 	}
 
 	/// <summary>
-	/// Clicks the topmost active button (or else toggle) of that name: the overlays from the top,
+	/// Clicks the topmost shown button (or else toggle) of that name: the overlays from the top,
 	/// then the view, then the rest of the scene.
 	/// </summary>
 	private string Click(string name)
@@ -150,8 +151,8 @@ public class Commands
 		buttons.AddRange(UnityEngine.Object.FindObjectsOfType<Button>());
 		toggles.AddRange(UnityEngine.Object.FindObjectsOfType<Toggle>());
 
-		Button button = buttons.Find(b => b.name == name);
-		Toggle toggle = toggles.Find(t => t.name == name);
+		Button button = buttons.Find(b => b.name == name && Shown(b.transform));
+		Toggle toggle = toggles.Find(t => t.name == name && Shown(t.transform));
 		if (button != null)
 		{
 			button.onClick.Invoke();
@@ -203,6 +204,10 @@ public class Commands
 				}
 			}
 		}
+		if (UnityEngine.Debug.Lines.Count > 0)
+		{
+			screen.AppendLine("debug lines: " + UnityEngine.Debug.Lines.Count);
+		}
 		return screen.Append("dish: " + count + " bacteria, " + resistant + " resistant").ToString();
 	}
 
@@ -219,8 +224,7 @@ public class Commands
 	/// </summary>
 	private static void Walk(StringBuilder screen, Transform t, Vector3 offset)
 	{
-		CanvasGroup group = t.GetComponent<CanvasGroup>();
-		if (!t.gameObject.activeSelf || (group != null && group.alpha <= 0f) || t.localScale.x == 0f || t.localScale.y == 0f)
+		if (Hidden(t))
 		{
 			return;
 		}
@@ -233,6 +237,30 @@ public class Commands
 		{
 			Walk(screen, child, offset);
 		}
+	}
+
+	/// <summary>
+	/// Inactive, faded out or scaled to zero: what the screen skips, with all below it.
+	/// </summary>
+	private static bool Hidden(Transform t)
+	{
+		CanvasGroup group = t.GetComponent<CanvasGroup>();
+		return !t.gameObject.activeSelf || (group != null && group.alpha <= 0f) || t.localScale.x == 0f || t.localScale.y == 0f;
+	}
+
+	/// <summary>
+	/// Neither the object nor any above it is hidden.
+	/// </summary>
+	private static bool Shown(Transform t)
+	{
+		for (; t != null; t = t.parent)
+		{
+			if (Hidden(t))
+			{
+				return false;
+			}
+		}
+		return true;
 	}
 
 	private static void Describe(StringBuilder screen, Transform t)

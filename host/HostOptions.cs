@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.IO;
 
 /// <summary>
 /// The host's command-line options.
@@ -15,6 +16,8 @@ public class HostOptions
 	public bool Record;
 	public bool Bot;
 	public string ContentServer;
+	/// <summary>Sets AppConfig.DEBUG_DRAW (--debug-draw): the game draws its debug lines.</summary>
+	public bool DebugDraw;
 	/// <summary>The SMTP server the debug emailer sends to (--mail-server HOST:PORT); null keeps its own.</summary>
 	public string MailHost;
 	public int MailPort;
@@ -34,10 +37,17 @@ public class HostOptions
 					break;
 				case "--save": options.SaveDir = Value(args, ref i); break;
 				case "--editor": options.Editor = true; break;
-				case "--replay": options.ReplayFile = Value(args, ref i); break;
+				case "--replay":
+					options.ReplayFile = Value(args, ref i);
+					if (!File.Exists(options.ReplayFile))
+					{
+						throw new ArgumentException("no replay file " + options.ReplayFile);
+					}
+					break;
 				case "--record": options.Record = true; break;
 				case "--bot": options.Bot = true; break;
 				case "--content-server": options.ContentServer = Value(args, ref i); break;
+				case "--debug-draw": options.DebugDraw = true; break;
 				case "--mail-server":
 					string server = Value(args, ref i);
 					int colon = server.LastIndexOf(':');

@@ -17,7 +17,7 @@ public static class Program
 		catch (ArgumentException e)
 		{
 			System.Console.Error.WriteLine("error: " + e.Message);
-			System.Console.Error.WriteLine("options: --speed N, --save DIR, --editor, --replay FILE, --record, --bot, --content-server URL, --mail-server HOST:PORT");
+			System.Console.Error.WriteLine("options: --speed N, --save DIR, --editor, --replay FILE, --record, --bot, --content-server URL, --mail-server HOST:PORT, --debug-draw");
 			return 2;
 		}
 

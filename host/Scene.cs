@@ -293,6 +293,8 @@ public static class Scene
 		GraphDisplay graph = Child(bg, "Graph", typeof(GraphDisplay)).GetComponent<GraphDisplay>();
 		graph.GraphMaterial = new Material { name = "Graph" };
 		graph.GraphEase = Linear();
+		// Left of the centre by half the box, so the year labels (5 to 600 along the box) fall on the screen.
+		((RectTransform)graph.transform).anchoredPosition = new Vector2(-300f, 0f);
 		Label(graph.transform, "GraphTitle", "copy_graph_bacteria");
 		Label(graph.transform, "GraphTop", "copy_graph_100percent");
 		((RectTransform)Child(graph.transform, "GraphBox").transform).sizeDelta = new Vector2(600f, 300f);

@@ -144,6 +144,7 @@ public class DebugTests
 		List<int> presses = Inputs(data[1]).Where(r => r.GetProperty("r").GetInt32() == 0).Select(r => r.GetProperty("t").GetInt32()).ToList();
 		List<int> spawnFrames = JsonDocument.Parse(data[2]).RootElement.EnumerateObject().Select(p => int.Parse(p.Name)).ToList();
 		Assert.Equal(2, presses.Count);
+		Assert.Throws<ArgumentException>(() => HostOptions.Parse(new[] { "--editor", "--replay", file + ".missing" }));
 
 		using (Game game = new Game(Saved("\"firstPlay\":1"), o => { o.Editor = true; o.ReplayFile = file; }))
 		{

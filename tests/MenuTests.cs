@@ -17,7 +17,9 @@ public class MenuTests
 		using (Game game = new Game(save))
 		{
 			UnityEngine.Audio.AudioMixer mixer = Object.FindObjectOfType<SuperBugsAudio>().BGMixer;
-			game.Run("wait 3", "click StartButton", "wait 3", "click PauseButton");
+			// The game view's pause button is faded out under the menu.
+			Assert.Contains("no active button or toggle PauseButton", game.Run("wait 3", "click PauseButton"));
+			game.Run("click StartButton", "wait 3", "click PauseButton");
 			int frame = Services.Engine.GetCurrentFrame();
 			string paused = game.Run("wait 5", "screen");
 			Assert.Contains("overlay PauseView", paused);

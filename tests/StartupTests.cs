@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using Brararia;
@@ -74,6 +75,9 @@ public class StartupTests
 			string date = "Date: " + years + " years " + months + " months?\\n";
 			Assert.Matches("overlay ResultsView[^$]*ScoreBox: [^\\n]+\\n  " + date + "  BestScore: [^\\n]+\\n  " + date, screen);
 			Assert.Contains("YearsText(Clone): " + DateTime.Now.Year, screen);
+			// The rightmost year label shows too.
+			Text last = UnityEngine.Object.FindObjectOfType<GraphDisplay>().GetComponentsInChildren<Text>().Where(t => t.name == "YearsText(Clone)").OrderBy(t => t.transform.localPosition.x).Last();
+			Assert.Contains("YearsText(Clone): " + last.text + "\n", screen);
 
 			// The graph: the resistant layer and one per bacteria colour, each a mesh shown at full size,
 			// stacked: at each column a layer's top is at or above the top of the layer before.
@@ -114,7 +118,7 @@ public class StartupTests
 			Assert.True(Services.Engine.GetTotalMonthsLasted() < 12);
 			Assert.DoesNotContain("overlay", game.Run("screen"));
 
-			game.Run("key Alpha0");
+			JumpAHundredYears(game);
 			PlayUntilOver(game);
 			Assert.Matches("BestScore: [^\\n]+\\n  Date: " + Services.Data.GetInt("longestYear") + " years", game.Run("wait 2.5", "screen"));
 			string screen = game.Run("click ContinueButton", "wait 1", "screen");
@@ -254,8 +258,18 @@ public class StartupTests
 	private static void PlayALongGame(Game game)
 	{
 		StartAGame(game);
-		game.Run("key Alpha0");
+		JumpAHundredYears(game);
 		PlayUntilOver(game);
+	}
+
+	/// <summary>Presses the debug key 0 until a pass of the update loop reads it (not every frame runs one).</summary>
+	private static void JumpAHundredYears(Game game)
+	{
+		for (int i = 0; i < 5 && Services.Engine.GetYearsLasted() < 100; i++)
+		{
+			game.Run("key Alpha0");
+		}
+		Assert.True(Services.Engine.GetYearsLasted() >= 100);
 	}
 
 	/// <summary>Each content-swapped label of the open views shows its content text; no open text is empty, a key or an error.</summary>

@@ -230,27 +230,21 @@ public class ToolsTests
 	[Fact]
 	public void DebugDrawShowsTheBacteriaTheirGrowPointsTheDishAndTheAntibioticCircle()
 	{
-		using (Game game = InGame(true))
+		using (Game game = InGame(true, true))
 		{
 			List<Debug.Line> lines = new List<Debug.Line>();
-			try
-			{
-				AppConfig.DEBUG_DRAW = true;
-				game.Run("press 1 1", "wait 0.5");
-				lines.AddRange(Debug.Lines);
-				game.Run("wait 0.034");
-				lines.AddRange(Debug.Lines);
-			}
-			finally
-			{
-				AppConfig.DEBUG_DRAW = false;
-			}
+			string screen = game.Run("press 1 1", "wait 0.5", "screen");
+			lines.AddRange(Debug.Lines);
+			Assert.Contains("debug lines: " + lines.Count + "\n", screen);
+			game.Run("wait 0.034");
+			lines.AddRange(Debug.Lines);
+			AppConfig.DEBUG_DRAW = false;
 			BaseBacteria[] bacteria = UnityEngine.Object.FindObjectsOfType<BaseBacteria>();
 			Assert.All(bacteria, b => Assert.True(lines.Count(l => l.Color == b.BacteriaColor) >= 4));
 			Assert.Contains(lines, l => l.Color == Color.white && bacteria.Any(b => (Vector2)l.Start == b.Position));
 			Assert.True(Circle(lines, Vector3.zero, 4.5f, 4.5f) >= 32);
 			Assert.True(Circle(lines, new Vector3(1f, 1f, 0f), 0.6f, 2.5f) >= 32);
-			game.Run("wait 0.1");
+			Assert.DoesNotContain("debug lines", game.Run("wait 0.1", "screen"));
 			Assert.Empty(Debug.Lines);
 		}
 	}
@@ -264,9 +258,9 @@ public class ToolsTests
 	}
 
 	/// <summary>A normal game (not the tutorial) started from the menu.</summary>
-	private static Game InGame(bool editor = false)
+	private static Game InGame(bool editor = false, bool debugDraw = false)
 	{
-		Game game = new Game(null, options => options.Editor = editor);
+		Game game = new Game(null, options => { options.Editor = editor; options.DebugDraw = debugDraw; });
 		game.Run("wait 3");
 		Services.Data.SetInt(AppConfig.FIRST_TIME_PLAY_KEY, 1);
 		game.Run("click StartButton", "wait 0.5");
