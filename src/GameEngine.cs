@@ -141,12 +141,9 @@ public class GameEngine : MonoBehaviour
 
     public void Setup()
     {
-        // Upper bound is exclusive, so int.MaxValue itself is never chosen as a seed.
+        // Upper bound is exclusive, so int.MaxValue itself is never chosen as a seed. StartGame
+        // draws each game's own seed; this one seeds what is set up before the first game.
         _randomSeed = UnityEngine.Random.Range(int.MinValue, int.MaxValue);
-        _rand = new System.Random(_randomSeed);
-        // Both generators start from the same seed, so a replay file that holds only the seed
-        // rebuilds both sequences.
-        _startSpawnBacteria = new System.Random(_randomSeed);
 
         // Replay loading is editor-only; builds always run live input even when ReplayFile is
         // assigned.
@@ -184,6 +181,17 @@ public class GameEngine : MonoBehaviour
     public void StartGame()
     {
         ResetData();
+        // Each game but a playback draws a new seed, and every game seeds the generators here, so
+        // a record of any game of the scene carries the seed its spawns came from.
+        if (!_playbackMode)
+        {
+            _randomSeed = UnityEngine.Random.Range(int.MinValue, int.MaxValue);
+        }
+        _rand = new System.Random(_randomSeed);
+        // Both generators start from the same seed, so a replay file that holds only the seed
+        // rebuilds both sequences.
+        _startSpawnBacteria = new System.Random(_randomSeed);
+        _bacteriaManager.Setup();
         Brararia.Services.Audio.FadeOutLowPass();
         _bacteriaManager.StartGame();
 

@@ -131,10 +131,14 @@ public class DebugTests
 	{
 		string mail = Game.NewFolder();
 		string file = Path.Combine(Game.NewFolder(), "data.txt");
+		List<string> recorded = new List<string>(), strains = new List<string>();
 		using (Server server = new Server("MailServer", mail))
 		using (Game game = new Game(Saved("\"firstPlay\":1"), o => { o.Record = true; o.MailHost = "127.0.0.1"; o.MailPort = server.Port; }))
 		{
-			game.Run("wait 3", "click StartButton", "wait 2", "press 1 1", "wait 1", "release", "wait 1", "press -1 -2", "wait 0.5", "release", "wait 1");
+			// The record is of the scene's third game.
+			game.Run("wait 3", "click StartButton", "wait 2", "click PauseButton", "click RestartButton", "wait 2", "click PauseButton");
+			Strains(recorded);
+			game.Run("click RestartButton", "wait 2", "press 1 1", "wait 1", "release", "wait 1", "press -1 -2", "wait 0.5", "release", "wait 1");
 			// What the bot's error handler does.
 			Services.Engine.EmailDebugData(null);
 			game.Run("wait 1");
@@ -153,6 +157,7 @@ public class DebugTests
 			Services.Engine.EventInputUsed += () => pressed.Add(Services.Engine.GetCurrentFrame());
 			Services.Engine.EventBacteriaStrainCreated += () => spawned.Add(Services.Engine.GetCurrentFrame());
 			Services.Engine.EventBacteriaCloned += () => spawned.Add(Services.Engine.GetCurrentFrame());
+			Strains(strains);
 			game.Run("click StartButton");
 			for (int i = 0; i < 20 && !game.Output.Contains("PLAYBACK COMPLETE"); i++)
 			{
@@ -162,6 +167,9 @@ public class DebugTests
 			Assert.Equal(presses, pressed);
 			Assert.Contains(spawnFrames.Min(), spawned);
 			Assert.All(spawned, frame => Assert.Contains(frame, spawnFrames));
+			// The recorded game's strains come again at the same frames, with the same look and place.
+			Assert.NotEmpty(strains);
+			Assert.Equal(recorded.Take(strains.Count), strains);
 		}
 	}
 
@@ -232,6 +240,18 @@ public class DebugTests
 			Thread.Sleep(10);
 		}
 		Assert.True(condition(), "timed out; output:\n" + game.Output);
+	}
+
+	/// <summary>Adds "frame prefab position" for each new strain the engine spawns from now on.</summary>
+	private static void Strains(List<string> strains)
+	{
+		Transform dish = UnityEngine.Object.FindObjectOfType<BacteriaManager>().transform;
+		Services.Engine.EventBacteriaStrainCreated += () =>
+		{
+			// The new bacterium is the dish's last child.
+			BaseBacteria b = dish.GetChild(dish.childCount - 1).GetComponent<BaseBacteria>();
+			strains.Add(Services.Engine.GetCurrentFrame() + " " + b.PrefabID + " " + b.Position);
+		};
 	}
 
 	/// <summary>The input records of a replay file's second line, in order.</summary>

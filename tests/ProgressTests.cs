@@ -26,11 +26,13 @@ public class ProgressTests
 		{
 			seed++;
 		}
-		UnityEngine.Random.InitState(seed);
 		using (Game game = new Game(PlayedBefore(), o => o.Speed = 20f))
 		{
 			int turned = 0;
-			string before = game.Run("wait 3", "click StartButton", "wait 3", "screen");
+			// The game's seed is drawn as the game starts.
+			game.Run("wait 3");
+			UnityEngine.Random.InitState(seed);
+			string before = game.Run("click StartButton", "wait 3", "screen");
 			Services.Engine.EventBacteriaBecameResistant += () => turned++;
 			BaseBacteria first = Living().OrderBy(b => b.ID).First();
 			int firstId = first.ID, firstHealth = first.Health, months = Services.Engine.GetTotalMonthsLasted(), passes = Services.Engine.GetCurrentFrame();
