@@ -183,7 +183,7 @@ public class MenuTests
 		return save;
 	}
 
-	private static float Volume(UnityEngine.Audio.AudioMixer mixer, string name)
+	internal static float Volume(UnityEngine.Audio.AudioMixer mixer, string name)
 	{
 		float value;
 		Assert.True(mixer.GetFloat(name, out value));

@@ -201,10 +201,7 @@ public class ProgressTests
 
 	private static float[] Volumes(SuperBugsAudio audio)
 	{
-		float sfx, music;
-		Assert.True(audio.BGMixer.GetFloat("SFXVolume", out sfx));
-		Assert.True(audio.BGMixer.GetFloat("BGVolume", out music));
-		return new[] { sfx, music };
+		return new[] { MenuTests.Volume(audio.BGMixer, "SFXVolume"), MenuTests.Volume(audio.BGMixer, "BGVolume") };
 	}
 
 	private static List<BaseBacteria> Living()
