@@ -154,15 +154,19 @@ public class GameplayTests
 		using (Game game = Playing())
 		{
 			Assert.Equal(2, Strains());
+			// A released ring shrinks for a second, killing what lands in it: one gone at once spares the refill,
+			// whose death would be a second clear.
+			Services.Config.timeForAntibioticRingToShrink = 0f;
 			int cleared = 0, month = 0;
 			Services.Engine.EventGameAllBacteriaCleared += () => { cleared++; month = Services.Engine.GetTotalMonthsLasted(); };
 			for (int i = 0; i < 10 && cleared == 0; i++)
 			{
-				// The middle of the biggest strain, held long enough to kill it before it turns resistant.
+				// The middle of the biggest strain, held long enough to kill it before it turns resistant, released
+				// the frame after the clear.
 				game.Run(Press(Middle(Living().GroupBy(b => b.TypeID).OrderByDescending(g => g.Count()).First())));
-				for (int f = 0; f < 50 && cleared == 0; f++)
+				for (int f = 0; f < 100 && cleared == 0; f++)
 				{
-					game.Run(f == 20 ? "release" : "wait 0.05");
+					game.Run(f == 40 ? "release" : "wait 0.034");
 				}
 			}
 			game.Run("release");

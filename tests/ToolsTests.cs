@@ -63,7 +63,13 @@ public class ToolsTests
 			}
 			// Research: the banner grows in, the bar flashes, the button's electricity pulses, the banner's text swaps after 2 s.
 			Assert.Equal(Content(CMSConstants.ContentKey.copy_newGenerationTitile), Part<Text>("NewGenerationText").text);
-			Assert.True(Flashes(game, () => Part<BacteriaBarDisplay>("BacteriaBar").Skull.color.g, 1.3f) >= 1);
+			// The bar flashes once the refilled dish reaches the tier; unpressed, the bacteria only grow.
+			BacteriaBarDisplay bar = Part<BacteriaBarDisplay>("BacteriaBar");
+			for (int i = 0; i < 60 && bar.Percent < Services.Config.percentAtWhichToFlashBacteriaBarTierOne; i++)
+			{
+				game.Run("wait 0.5");
+			}
+			Assert.True(Flashes(game, () => bar.Skull.color.g, 1.3f) >= 1);
 			Assert.Equal(Vector3.one, Part<RectTransform>("NewGenerationDiscovered").localScale);
 			// Each frame counts the engine's last wait: at 30 frames a second the 20 passes wait 0.05 s and 0.033 s in turn.
 			Assert.Matches("^Engine:23\\.3[0-9] FPS$", Part<Text>("EngineFPS").text);
@@ -236,11 +242,17 @@ public class ToolsTests
 			string screen = game.Run("press 1 1", "wait 0.5", "screen");
 			lines.AddRange(Debug.Lines);
 			Assert.Contains("debug lines: " + lines.Count + "\n", screen);
-			game.Run("wait 0.034");
-			lines.AddRange(Debug.Lines);
+			// The living bacteria are drawn by the next passes (two in three frames), each frame showing the last pass's
+			// lines; a dying one is drawn no more, and one may turn resistant on the background thread meanwhile.
+			BaseBacteria[] bacteria = UnityEngine.Object.FindObjectsOfType<BaseBacteria>().Where(b => b.Health > 0).ToArray();
+			for (int frame = 0; frame < 4; frame++)
+			{
+				game.Run("wait 0.034");
+				lines.AddRange(Debug.Lines);
+			}
 			AppConfig.DEBUG_DRAW = false;
-			BaseBacteria[] bacteria = UnityEngine.Object.FindObjectsOfType<BaseBacteria>();
-			Assert.All(bacteria, b => Assert.True(lines.Count(l => l.Color == b.BacteriaColor) >= 4));
+			bacteria = bacteria.Where(b => b.Health > 0).ToArray();
+			Assert.All(bacteria, b => Assert.True(lines.Count(l => l.Color == b.BacteriaColor || l.Color == b.OriginalColor) >= 4));
 			Assert.Contains(lines, l => l.Color == Color.white && bacteria.Any(b => (Vector2)l.Start == b.Position));
 			Assert.True(Circle(lines, Vector3.zero, 4.5f, 4.5f) >= 32);
 			Assert.True(Circle(lines, new Vector3(1f, 1f, 0f), 0.6f, 2.5f) >= 32);
@@ -267,7 +279,10 @@ public class ToolsTests
 		return game;
 	}
 
-	/// <summary>Presses on the leftmost living bacterium again and again until the dish is cleared.</summary>
+	/// <summary>
+	/// Presses on the leftmost living bacterium again and again until the dish is cleared, then releases and counts
+	/// at once: the shrinking ring may still kill the refill, which is a second clear some frames later.
+	/// </summary>
 	private static void ClearDish(Game game)
 	{
 		int cleared = 0;
@@ -275,7 +290,12 @@ public class ToolsTests
 		for (int i = 0; i < 30 && cleared == 0; i++)
 		{
 			BaseBacteria b = UnityEngine.Object.FindObjectsOfType<BaseBacteria>().Where(x => x.Health > 0).OrderBy(x => x.Position.x).FirstOrDefault();
-			game.Run(b == null ? "wait 0" : string.Format(CultureInfo.InvariantCulture, "press {0} {1}", b.Position.x, b.Position.y), "wait 1", "release", "wait 0.3");
+			game.Run(b == null ? "wait 0" : string.Format(CultureInfo.InvariantCulture, "press {0} {1}", b.Position.x, b.Position.y));
+			for (int frame = 0; frame < 39 && cleared == 0; frame++)
+			{
+				game.Run(frame == 30 ? "release" : "wait 0.034");
+			}
+			game.Run("release");
 		}
 		Assert.Equal(1, cleared);
 	}
