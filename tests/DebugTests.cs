@@ -135,9 +135,10 @@ public class DebugTests
 		using (Server server = new Server("MailServer", mail))
 		using (Game game = new Game(Saved("\"firstPlay\":1"), o => { o.Record = true; o.MailHost = "127.0.0.1"; o.MailPort = server.Port; }))
 		{
-			// The record is of the scene's third game.
+			// The record is of the scene's third game, its seed drawn as it starts.
 			game.Run("wait 3", "click StartButton", "wait 2", "click PauseButton", "click RestartButton", "wait 2", "click PauseButton");
 			Strains(recorded);
+			UnityEngine.Random.InitState(FarApartStrains());
 			game.Run("click RestartButton", "wait 2", "press 1 1", "wait 1", "release", "wait 1", "press -1 -2", "wait 0.5", "release", "wait 1");
 			// What the bot's error handler does.
 			Services.Engine.EmailDebugData(null);
@@ -174,6 +175,31 @@ public class DebugTests
 	}
 
 	// ---- helpers ----
+
+	/// <summary>
+	/// An engine seed whose game draws its first two strains' places more than 3 apart. A strain moves to its next
+	/// draw where a bacterium covers the place, and where clones grow is decided on the background thread in real
+	/// time; so far apart, no clone of the first strain reaches the second's place, and both land as recorded.
+	/// </summary>
+	private static int FarApartStrains()
+	{
+		for (int seed = 0; ; seed++)
+		{
+			// BacteriaManager's place generators, seeded from the game's seed; places fall within 4 of the centre.
+			int game = new System.Random(seed).Next(int.MinValue, int.MaxValue);
+			System.Random angle = new System.Random(game), radius = new System.Random(game / 2);
+			Vector2[] places = new Vector2[2];
+			for (int i = 0; i < 2; i++)
+			{
+				double a = angle.NextDouble() * Math.PI * 2, r = 4 * radius.NextDouble();
+				places[i] = new Vector2((float)(r * Math.Cos(a)), (float)(r * Math.Sin(a)));
+			}
+			if ((places[0] - places[1]).magnitude > 3f)
+			{
+				return seed;
+			}
+		}
+	}
 
 	/// <summary>A save folder holding these saved whole numbers.</summary>
 	private static string Saved(string ints)
