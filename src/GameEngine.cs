@@ -530,7 +530,7 @@ public class GameEngine : MonoBehaviour
                 }
 
                 //check lose condition
-                if (BacteriaPercent() == 100 || _bacteriaManager.IsDishFull() || Input.GetKeyDown(KeyCode.Escape))
+                if (BacteriaPercent() >= 100 || _bacteriaManager.IsDishFull() || Input.GetKeyDown(KeyCode.Escape))
                 {
                     // Needs more than 100 bacteria before the game ends, so Escape or a full dish
                     // early in play does nothing.

@@ -9,8 +9,8 @@ using Xunit;
 
 /// <summary>
 /// The rules the jobs rest on: grow points, harm, heal and resistance of a bacterium; cloning, bathing,
-/// the death queue and the full dish in the manager; the game's calendar, research
-/// milestones and replay file; the difficulty curves past t = 1.
+/// the death queue and the full dish in the manager; the game ending past a full dish; the game's
+/// calendar, research milestones and replay file; the difficulty curves past t = 1.
 /// </summary>
 public class RulesTests
 {
@@ -210,6 +210,25 @@ public class RulesTests
 			// The old game's queued deaths neither sound nor count nor take the new game's cells.
 			Assert.Equal(new[] { 10, killed }, new[] { died, Services.Tracker.GetBacteriaDestroyedInSession() });
 			Assert.Equal(m.FullBacteriaCount(), Cells(m).Count(b => b.Health > 0));
+		}
+	}
+
+	[Fact]
+	public void APassThatReadsPastAFullDishEndsTheGame()
+	{
+		using (Game game = new Game())
+		{
+			BacteriaManager m = Start(game);
+			for (int i = 0; i < 3000 && m.TotalBacteria <= 100; i++)
+			{
+				game.Run("wait 0.1");
+			}
+			// Past 100 cells the next pass reads about 107 %, skipping 100.
+			Services.Config.maxBacteria = Mathf.FloorToInt(m.TotalBacteria / 1.07f);
+			string screen = game.Run("wait 0.2", "screen");
+			Assert.False(Services.Engine.InGame());
+			Assert.Equal(Services.Config.maxBacteria, m.TotalBacteria);
+			Assert.Contains("Percentage: 100%", screen);
 		}
 	}
 
