@@ -384,7 +384,8 @@ namespace Brararia.Games {
                                 GameCarouselItem item = infoHit.transform.GetComponent<GameCarouselItem>();
 
                                 // Tapping the item already centred locks input and, if it has
-                                // already gained focus, raises selection.
+                                // already gained focus, raises selection, which then counts as
+                                // done so arrival does not raise it again.
                                 if (_focusedItem == infoHit.transform) {
                                     _canInteract = false;
 
@@ -394,7 +395,7 @@ namespace Brararia.Games {
                                         item.BlockRollover();
                                     }
 
-                                    FocusOnItem(infoHit.transform);
+                                    FocusOnItem(infoHit.transform, !_isItemFocused);
                                 } else if (_focusedItem == null) {
                                     FocusOnItem(infoHit.transform);
                                 } else {
@@ -500,21 +501,26 @@ namespace Brararia.Games {
         /// </summary>
         private void RecalculateTarget(Vector3 pos) {
             _target = Vector3.zero;
+            Transform closest = null;
 
             int i = 0;
             foreach(KeyValuePair<Transform, Vector3> kvpPair in _snapTargets) {
                 // When scrolling is off, the first and last items cannot be snapped to.
                 if ((i > 0 && i < _snapTargets.Count - 1 && !_canScroll) || _canScroll) {
                     if (Vector3.Distance(kvpPair.Value, pos) - Vector3.Distance(_target, pos) <= Mathf.Epsilon) {
-                        // Fires for every closer candidate found in the scan, not once per swipe.
-                        EventSwipe();
-                        
                         _target = kvpPair.Value;
-                        SetFocusedItem(kvpPair.Key);
+                        closest = kvpPair.Key;
                     }
                 }
 
                 i++;
+            }
+
+            // Swipe and focus events fire once per scan, for the final item only.
+            if (closest != null) {
+                EventSwipe();
+
+                SetFocusedItem(closest);
             }
         }
 
@@ -585,12 +591,16 @@ namespace Brararia.Games {
 
         /// <summary>
         /// Keys that are not items are ignored. Refocusing the same item keeps it marked as
-        /// focused. selectItem false marks it already selected so no EventItemSelected fires on
+        /// focused only if it had already gained focus; a new item raises lost focus for the old
+        /// one. selectItem false marks it already selected so no EventItemSelected fires on
         /// arrival.
         /// </summary>
         public void FocusOnItem(Transform t, bool selectItem = true) {
             if (_snapTargets.ContainsKey(t)) {
-                _isItemFocused = _focusedItem == t;
+                if (_focusedItem != null && _focusedItem != t) {
+                    EventItemLostFocus(_focusedItem.GetComponent<GameCarouselItem>());
+                }
+                _isItemFocused = _isItemFocused && _focusedItem == t;
                 _target = _snapTargets[t];
                 _focusedItem = t;
                 _isItemSelected = !selectItem;
