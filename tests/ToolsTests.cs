@@ -204,11 +204,31 @@ public class ToolsTests
 			machine.Update();
 			machine.DoTransition(Phase.Over);
 			Assert.Contains("Could not find actual transition: Transition From: Play to: Over", game.Output);
-			Assert.Equal(new[] { "current Menu", "update Play" }, log);
+			Assert.Equal(new[] { "current Play", "update Play" }, log);
 			game.Run("wait 1");
 			State menu = machine.GetState(Phase.Menu), play = machine.GetState(Phase.Play);
 			Assert.True(play.IsActive && !menu.IsActive);
 			Assert.Equal(new[] { 1f, 1f, 3f }, new[] { play.DurationActive, menu.DurationInactive, play.StartTime }.Select(t => (float)Math.Round(t, 2)));
+		}
+	}
+
+	[Fact]
+	public void AStateEnterHandlerChainsIntoAFollowUpState()
+	{
+		using (Game game = new Game())
+		{
+			List<string> log = new List<string>();
+			StateMachine<Phase> machine = new StateMachine<Phase>(true, false);
+			machine.AddTransition(Phase.Menu, Phase.Play);
+			machine.AddTransition(Phase.Play, Phase.Over);
+			machine.GetState(Phase.Play).EventEnterState += from => machine.DoTransition(Phase.Over);
+			machine.GetState(Phase.Play).EventExitState += to => log.Add("exit Play to " + to);
+			machine.GetState(Phase.Over).UpdateFunction = () => log.Add("update Over");
+			machine.StartStateMachine(Phase.Menu);
+			machine.DoTransition(Phase.Play);
+			machine.Update();
+			Assert.Equal("Over", machine.CurrentState.Name);
+			Assert.Equal(new[] { "exit Play to Over", "update Over" }, log);
 		}
 	}
 

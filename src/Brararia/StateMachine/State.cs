@@ -18,6 +18,8 @@ namespace Brararia.StateMachine
 		/// </summary>
 		public float EndTime; //Serialized to editor
 
+		private bool _isActive;
+
 		/// <summary>
 		/// Hooks default to empty delegates so Invoke never runs on null.
 		/// </summary>
@@ -54,9 +56,9 @@ namespace Brararia.StateMachine
 		{
 			get
 			{
-				// Both times start at zero, so a state never entered is inactive. Equal times,
-				// such as exit and re-entry in the same frame, also read as inactive.
-				return StartTime > EndTime; // Started last..
+				// Set on entry and cleared on exit, so a state never entered is inactive and one
+				// entered at time zero, or exited and re-entered in one frame, is active.
+				return _isActive;
 			}
 		}
 
@@ -68,12 +70,14 @@ namespace Brararia.StateMachine
 		public void EnterState(State fromState)
 		{
 			StartTime = Time.time;
+			_isActive = true;
 			EventEnterState.Invoke(fromState);
 		}
 
 		public void ExitState(State toState)
 		{
 			EndTime = Time.time;
+			_isActive = false;
 			EventExitState.Invoke(toState);
 		}
 

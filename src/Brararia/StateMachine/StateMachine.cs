@@ -164,10 +164,12 @@ namespace Brararia.StateMachine
 				Transition transitionHandle = GetTransition(transition);
 				if (transitionHandle != null)
 				{
-					transitionHandle.DoTransition();
-					// CurrentState is updated only after the exit, hook and enter handlers have
-					// run, so inside them it still reports the old state.
+					// CurrentState moves to the new state before the exit, hook and enter handlers
+					// run, so a transition that a handler requests starts from the new state and
+					// is not overwritten once this one returns. The hook and enter handlers are still
+					// passed the old state.
 					CurrentState = transitionHandle.To;
+					transitionHandle.DoTransition();
 				}
 			}
 		}
