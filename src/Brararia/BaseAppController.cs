@@ -65,8 +65,8 @@ namespace Brararia
 				_internalStartupItems[ index ].Setup( this );
 			}
 
-			//this only works if the lists are sorted in reverse order.
-			if( endIndex == 0 )
+			// An empty list has no item to report back, so start-up completes here.
+			if( StartupItems.Count == 0 )
 			{
 				AllObjectsSetup();
 			}
