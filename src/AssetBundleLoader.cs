@@ -76,7 +76,11 @@ public class AssetBundleLoader : AbstractStartupObject {
             WWW www = new WWW(path);
             yield return www;
             asset = www.assetBundle;
+            www.Dispose();
         } else {
+            // Loading from a file ends at once, so the wait lets Setup start and count every
+            // bundle before the first one counts down.
+            yield return null;
             asset = AssetBundle.LoadFromFile(path);
         }
         _loadedBundles.Add(bundlePath, asset);

@@ -22,10 +22,9 @@ public class BotTester : AbstractStartupObject
 			Services.Engine.EventGameStarted 	+= HandleGameStarted;
 			Services.Engine.EventGameOver 		+= HandleGameOver;
 		}
-		// Both the main-thread and threaded log callbacks are hooked, so errors raised off the
-		// main thread also end the run.
+		// Only the main-thread log callback is hooked: the threaded one also reports main-thread
+		// lines, and runs the handler off the main thread for the rest.
 		Application.logMessageReceived 		 += HandleLog;
-		Application.logMessageReceivedThreaded += HandleLog;
 		SetupComplete();
 	}
 
@@ -97,8 +96,8 @@ public class BotTester : AbstractStartupObject
 	}
 
 	/// <summary>
-	/// Picks a random point for the bot to press, using a random angle and a radius taken as a
-	/// square root of a random value times the dish radius.
+	/// Picks a random point for the bot to press, using a random angle and a radius taken as the
+	/// dish radius times the square root of a random value, so points spread evenly over the dish.
 	/// </summary>
 	Vector2 GetPoint()
 	{
@@ -112,9 +111,9 @@ public class BotTester : AbstractStartupObject
 		float y					= 0.0f;
 
 		randAngle				= Random.Range( 0.0f, 1.0f ) * Mathf.PI * 2.0f;
-		randRadius				= Mathf.Sqrt( Random.Range( 0.0f, 1.0f ) * _petridish.Radius );
+		randRadius				= Mathf.Sqrt( Random.Range( 0.0f, 1.0f ) ) * _petridish.Radius;
 
-		squareRad				= randRadius * 2.0f;
+		squareRad				= randRadius;
 		x 						= squareRad * Mathf.Cos( randAngle );
 		y 						= squareRad * Mathf.Sin( randAngle );
 
@@ -128,6 +127,5 @@ public class BotTester : AbstractStartupObject
 		Services.Engine.EventGameStarted -= HandleGameStarted;
 		Services.Engine.EventGameOver 		-= HandleGameOver;
 		Application.logMessageReceived -= HandleLog;
-		Application.logMessageReceivedThreaded -= HandleLog;
 	}
 }

@@ -205,10 +205,10 @@ public static class CMSLoader
 		while ( !www.isDone );
 		
 		// Blocks the calling thread until the request finishes; success means the STATUS header
-		// contains "200".
-		if ( !www.responseHeaders["STATUS"].Contains( "200" ) )
+		// contains "200", and a failed request may have no headers at all.
+		if ( !www.responseHeaders.ContainsKey( "STATUS" ) || !www.responseHeaders["STATUS"].Contains( "200" ) )
 		{
-			Debug.LogError( www.responseHeaders["ERROR"] );
+			Debug.LogError( www.error );
 			return false;
 		}
 
@@ -220,9 +220,9 @@ public static class CMSLoader
 		WWW www = new WWW( path );
 		while ( !www.isDone );
 		
-		if ( !www.responseHeaders["STATUS"].Contains( "200" ) )
+		if ( !www.responseHeaders.ContainsKey( "STATUS" ) || !www.responseHeaders["STATUS"].Contains( "200" ) )
 		{
-			Debug.LogError( www.responseHeaders["ERROR"] );
+			Debug.LogError( www.error );
 			return string.Empty;
 		}
 

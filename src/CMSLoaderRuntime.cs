@@ -104,9 +104,9 @@ public class CMSLoaderRuntime : MonoBehaviour
         WWW www = new WWW(path);
         while (!www.isDone) yield return null;
 
-        if (!www.responseHeaders["STATUS"].Contains("200"))
+        if (!www.responseHeaders.ContainsKey("STATUS") || !www.responseHeaders["STATUS"].Contains("200"))
         {
-            Debug.LogError(www.responseHeaders["ERROR"]);
+            Debug.LogError(www.error);
             yield break;
         }
         jsonData = www.text;

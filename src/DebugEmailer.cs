@@ -21,14 +21,15 @@ public class DebugEmailer : MonoBehaviour
 
 	public bool TakeScreenshot = true;
 	public bool AttachLogs = true;
-	public string SenderEmail = string.Empty;
-	public string SenderPassword = string.Empty;
-	public string RecipientEmail = string.Empty;
+	public string SenderEmail = "reports@studio.example";
+	public string SenderPassword = "YOUR_SMTP_PASSWORD";
+	public string RecipientEmail = "developer@studio.example";
 	public string EmailSubject = "Error report";
 	public string SmtpHost = "smtp.gmail.com";
 	public int SmtpPort = 587;
 	public bool SmtpSsl = true;
 	private string _log = string.Empty;
+	private Texture2D _overlayTexture;
 
 	private void Awake()
 	{
@@ -59,6 +60,7 @@ public class DebugEmailer : MonoBehaviour
 		{
 			Application.logMessageReceived -= HandleLog;
 		}
+		Destroy(_overlayTexture);
 	}
 
 	public void EmailData(string data, Action callback)
@@ -77,8 +79,8 @@ public class DebugEmailer : MonoBehaviour
 
 		// Send email
 		MailMessage mail = new MailMessage();
-		mail.From = new MailAddress("reports@studio.example");
-		mail.To.Add("developer@studio.example");
+		mail.From = new MailAddress(SenderEmail);
+		mail.To.Add(RecipientEmail);
 		mail.Subject = EmailSubject + " " + System.DateTime.Now;
 		mail.Body = "Attached is the current game data";
 		if (AttachLogs)
@@ -124,11 +126,11 @@ public class DebugEmailer : MonoBehaviour
 			ScreenshotCamera.targetTexture = null;
 			RenderTexture.active = null;
 			Destroy(rt);
-			// The bytes are PNG although the attachment name ends in .jpg.
 			byte[] ba = screenShot.EncodeToPNG();
+			Destroy(screenShot);
 
 			MemoryStream screenshot = new MemoryStream(ba);
-			attachment = new Attachment(screenshot, "ScreenShot" + System.DateTime.Now + ".jpg");
+			attachment = new Attachment(screenshot, "ScreenShot" + System.DateTime.Now + ".png");
 			mail.Attachments.Add(attachment);
 
 			gameObject.SetActive(true);
@@ -137,7 +139,7 @@ public class DebugEmailer : MonoBehaviour
 		SmtpClient smtpClient = new SmtpClient(SmtpHost);
 		smtpClient.Port = SmtpPort;
 		smtpClient.Credentials =
-			new System.Net.NetworkCredential("reports@studio.example", "YOUR_SMTP_PASSWORD");
+			new System.Net.NetworkCredential(SenderEmail, SenderPassword);
 		smtpClient.EnableSsl = SmtpSsl;
 
 		ServicePointManager.ServerCertificateValidationCallback =
@@ -146,9 +148,16 @@ public class DebugEmailer : MonoBehaviour
 				return sslPolicyErrors == SslPolicyErrors.None;
 			};
 		// Send is synchronous and runs on the main thread, so the frame stalls until the mail is
-		// delivered or an exception is thrown; on an exception the callback never runs.
-		smtpClient.Send(mail);
-		_takingScreenshot = false;
+		// delivered or an exception is thrown; on an exception the overlay still goes, but the
+		// callback never runs.
+		try
+		{
+			smtpClient.Send(mail);
+		}
+		finally
+		{
+			_takingScreenshot = false;
+		}
 		if (callback != null)
 		{
 			callback();
@@ -164,7 +173,11 @@ public class DebugEmailer : MonoBehaviour
 			t.alignment = TextAnchor.MiddleCenter;
 			t.fontSize = 50;
 			t.fontStyle = FontStyle.Bold;
-			GUI.DrawTexture(new Rect(0,0, Screen.width, Screen.height), new Texture2D(1,1));
+			if (_overlayTexture == null)
+			{
+				_overlayTexture = new Texture2D(1,1);
+			}
+			GUI.DrawTexture(new Rect(0,0, Screen.width, Screen.height), _overlayTexture);
 			GUI.color = Color.black;
 			GUI.Label(new Rect(0, 0, Screen.width, Screen.height), "SENDING DATA\nplease wait.", t);
 		}

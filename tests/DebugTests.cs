@@ -127,6 +127,35 @@ public class DebugTests
 	}
 
 	[Fact]
+	public void AnErrorMailsOnceFromAndToTheSetAddressesAndAFailedSendTakesTheOverlayDown()
+	{
+		string mail = Game.NewFolder();
+		using (Server server = new Server("MailServer", mail))
+		using (Game game = new Game(Saved("\"firstPlay\":1"), o => { o.Bot = true; o.MailHost = "127.0.0.1"; o.MailPort = server.Port; }))
+		{
+			game.Run("wait 3");
+			DebugEmailer emailer = UnityEngine.Object.FindObjectOfType<DebugEmailer>();
+			// Without a screenshot (whose capture stops the emailer's other sends) each handling of the error mails.
+			emailer.TakeScreenshot = false;
+			emailer.SenderEmail = "bot@test.example";
+			emailer.RecipientEmail = "lead@test.example";
+			game.Run("key Alpha1", "wait 1");
+			string eml = File.ReadAllText(Directory.GetFiles(mail, "*.eml").Single());
+			Assert.Contains("From: bot@test.example", eml);
+			Assert.Contains("To: lead@test.example", eml);
+		}
+		using (Game game = new Game(Saved("\"firstPlay\":1"), o => { o.MailHost = "127.0.0.1"; o.MailPort = FreePort(); }))
+		{
+			// No server answers: the send fails, and the sending overlay still goes.
+			game.Run("wait 3");
+			Services.Engine.EmailDebugData(null);
+			game.Run("wait 1");
+			Assert.Contains("ERROR: SmtpException", game.Output);
+			Assert.False((bool)typeof(DebugEmailer).GetField("_takingScreenshot", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(UnityEngine.Object.FindObjectOfType<DebugEmailer>()));
+		}
+	}
+
+	[Fact]
 	public void AMailedRecordPlaysBackItsInputsAndSpawnsFrameByFrame()
 	{
 		string mail = Game.NewFolder();
