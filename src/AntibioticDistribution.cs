@@ -291,6 +291,8 @@ public class AntibioticDistribution : ManagedMonoBehaviour {
 		_inputManager.EventPressed -= HandleInputPressed;
 		_inputManager.EventReleased -= HandleInputReleased;
 		Brararia.Services.Engine.EventAntibioticsUsed -= HandleNewAntibioticsResearched;
+		Brararia.Services.Engine.EventGameStarted -= HandleGameStarted;
+		Brararia.Services.Engine.EventGameStopped -= HandleGameStopped;
 	}
 
     //Achievement Checks

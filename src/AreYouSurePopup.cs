@@ -20,29 +20,34 @@ public class AreYouSurePopup : SuperbugsView
 		base.Setup(manager);
 
 		_titleText = transform.FindChild("Canvas/BG/Title").GetComponent<Text>();
+		// Added once here, as HelpView adds its own, so one press quits or replays once.
+		GetButtonForName("YesButton").AddButtonPressedHandlerNoButton(HandleGameQuit);
 	}
 
 	public override void OnShowStart(SObject data)
 	{
 		base.OnShowStart(data);
 
-		// With null data the flag keeps its previous value, so pass it every time to reset it.
+		// Null data, as the pause menu's quit sends, is a plain quit.
+		_showTutorial = false;
 		if (data != null)
 		{
 			_showTutorial = data.GetBool(SHOW_TUTORIAL);
 		}
 
-		// The title is only overwritten for the tutorial case; otherwise it keeps its current
-		// text.
+		// The title is set for both cases, so a quit after a tutorial replay reads as a quit.
 		if (_showTutorial)
 		{
 			_titleText.text = Services.CMS.GetLocalisedString(CMSConstants.ContentKey.title_replayTutorial);
+		}
+		else
+		{
+			_titleText.text = Services.CMS.GetLocalisedString(CMSConstants.ContentKey.title_areYouSure);
 		}
 	}
 
 	public override void OnShowComplete()
 	{
-		GetButtonForName("YesButton").AddButtonPressedHandlerNoButton(HandleGameQuit);
 		base.OnShowComplete();
 	}
 

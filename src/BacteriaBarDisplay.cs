@@ -66,7 +66,7 @@ public class BacteriaBarDisplay : BarDisplay
 					AnimateBar ( Brararia.Services.Config.flashSpeedTierOne );
 				}
 			} else {
-				if(_animatingTierOne)
+				if(_animatingTierOne || _animatingTierTwo || _animatingTierThree)
 				{
 					Brararia.Services.Audio.ResetBackgroundInensity();
 					_animatingTierOne = false;

@@ -31,6 +31,8 @@ public class BacteriaManager : ManagedMonoBehaviour
     private int _threadID;
     private int _bacteriaResistantMessageCount;
     private bool _removeFromQueue;
+    // Held by the background pass and by the main thread while it changes the bacteria lists.
+    private readonly object _bacteriaLock = new object ();
 
     public override void Setup(params UnityEngine.Object[] args)
     {
@@ -142,13 +144,16 @@ public class BacteriaManager : ManagedMonoBehaviour
         }
 
         // The counter is incremented by BacteriaBecameResistant and drained here, so the engine
-        // callback runs on the main loop.
-        for (int i = 0; i < _bacteriaResistantMessageCount; i++)
+        // callback runs on the main loop; the lock keeps the background pass from counting mid-drain.
+        lock (_bacteriaLock)
         {
-            Brararia.Services.Engine.BacteriaBecameResistant ();
-        }
+            for (int i = 0; i < _bacteriaResistantMessageCount; i++)
+            {
+                Brararia.Services.Engine.BacteriaBecameResistant ();
+            }
 
-        _bacteriaResistantMessageCount = 0;
+            _bacteriaResistantMessageCount = 0;
+        }
 
         UpdateDeathQueue ();
     }
@@ -166,27 +171,33 @@ public class BacteriaManager : ManagedMonoBehaviour
         {
             if (!_paused)
             {
-                try
+                // The main thread creates, removes and bathes bacteria under the same lock, so the
+                // lists and _b1/_b2 hold still for a whole pass; the lock is not held over the sleep.
+                lock (_bacteriaLock)
                 {
-                    if (_shouldUpdateBacteria)
+                    try
                     {
-                        CheckAllBacteriaForOverlappingPoints ();
-                        _shouldUpdateBacteria = false;
+                        if (_shouldUpdateBacteria)
+                        {
+                            // Cleared before the pass, so a request made during it gets a pass of its own.
+                            _shouldUpdateBacteria = false;
+                            CheckAllBacteriaForOverlappingPoints ();
+                        }
+                    } catch
+                    {
+                        Debug.Log("ERROR THROWN IN OVERLAPS");
                     }
-                } catch
-                {
-                    Debug.Log("ERROR THROWN IN OVERLAPS");
-                }
 
-                try
-                {
-                    for (int i = 0; i < _allBacteria.Count; i++)
+                    try
                     {
-                        _allBacteria [i].UpdateResistanceChance ();
+                        for (int i = 0; i < _allBacteria.Count; i++)
+                        {
+                            _allBacteria [i].UpdateResistanceChance ();
+                        }
+                    } catch
+                    {
+                        Debug.Log("ERROR THROWN IN RESISTANCE");
                     }
-                } catch
-                {
-                    Debug.Log("ERROR THROWN IN RESISTANCE");
                 }
             }
 
@@ -250,20 +261,23 @@ public class BacteriaManager : ManagedMonoBehaviour
     /// </summary>
     public void CreateBacteria(int id, int health, bool forceCheck)
     {
-        if (!_bacteriaGroupedByType.ContainsKey (id) || CanGrowBacteria (id))
+        lock (_bacteriaLock)
         {
-            BaseBacteria clone;
-            GetBacteriaToClone(id, out clone);
-
-            Vector2 position = new Vector2();
-            if (clone == null)
+            if (!_bacteriaGroupedByType.ContainsKey (id) || CanGrowBacteria (id))
             {
-                if (!CalculatePoint (out position, 0.5f))
+                BaseBacteria clone;
+                GetBacteriaToClone(id, out clone);
+
+                Vector2 position = new Vector2();
+                if (clone == null)
                 {
-                    return;
+                    if (!CalculatePoint (out position, 0.5f))
+                    {
+                        return;
+                    }
                 }
+                CreateBacteriaInternal (clone, id, health, forceCheck, position);
             }
-            CreateBacteriaInternal (clone, id, health, forceCheck, position);
         }
     }
 
@@ -272,21 +286,24 @@ public class BacteriaManager : ManagedMonoBehaviour
     /// </summary>
     public void CreateBacteriaTutorial(int id, int health, bool forceCheck, Vector2 position, int resistance)
     {
-        if (!_bacteriaGroupedByType.ContainsKey (id) || CanGrowBacteria (id))
+        lock (_bacteriaLock)
         {
-            BaseBacteria clone;
-            GetBacteriaToClone(id, out clone);
+            if (!_bacteriaGroupedByType.ContainsKey (id) || CanGrowBacteria (id))
+            {
+                BaseBacteria clone;
+                GetBacteriaToClone(id, out clone);
 
-            BaseBacteria newBacteria = CreateBacteriaInternal (clone, id, health, forceCheck, position);
-            if (newBacteria == null)
-            {
-                return;
+                BaseBacteria newBacteria = CreateBacteriaInternal (clone, id, health, forceCheck, position);
+                if (newBacteria == null)
+                {
+                    return;
+                }
+                if (resistance == 0)
+                {
+                    newBacteria.BlockResistance ();
+                }
+                newBacteria.Resistance = resistance;
             }
-            if (resistance == 0)
-            {
-                newBacteria.BlockResistance ();
-            }
-            newBacteria.Resistance = resistance;
         }
     }
 
@@ -390,12 +407,15 @@ public class BacteriaManager : ManagedMonoBehaviour
 
     public void SetAllResistant()
     {
-        if (_allBacteria.Count > 0)
+        lock (_bacteriaLock)
         {
-            for (int i = 0; i < _allBacteria.Count; i++)
+            if (_allBacteria.Count > 0)
             {
-                _allBacteria [i].Resistance = Brararia.Services.Config.maximumResistance;
-                _allBacteria [i].CheckIfResistant (false);
+                for (int i = 0; i < _allBacteria.Count; i++)
+                {
+                    _allBacteria [i].Resistance = Brararia.Services.Config.maximumResistance;
+                    _allBacteria [i].CheckIfResistant (false);
+                }
             }
         }
     }
@@ -411,35 +431,38 @@ public class BacteriaManager : ManagedMonoBehaviour
     /// </summary>
     public void Playback (int id, int typeID, int prefabID, int health, int resistance, Vector2 position, Vector2 spawnPosition)
     {
-        if (!_bacteriaGroupedByType.ContainsKey (typeID) || CanGrowBacteria (typeID))
+        lock (_bacteriaLock)
         {
-            BaseBacteria b = ObjectPoolManager.createPooled (BacteriaPrefabs[prefabID].gameObject, Vector3.zero, Quaternion.identity).GetComponent<BaseBacteria>();
-            b.gameObject.name = "Bacteria" + typeID;
-            b.transform.SetParent (transform);
-            b.PrefabID = prefabID;
-            b.Position = position;
-            b.SpawnPosition = spawnPosition;
-            b.BacteriaColor = Brararia.Services.Colours.GetUnusedBacteriaColor (typeID);
-            b.OriginalColor = b.BacteriaColor;
-            b.Setup (this);
-            b.TypeID = typeID;
-            b.ID = id;
-            b.Health = health;
-            b.Resistance = resistance;
+            if (!_bacteriaGroupedByType.ContainsKey (typeID) || CanGrowBacteria (typeID))
+            {
+                BaseBacteria b = ObjectPoolManager.createPooled (BacteriaPrefabs[prefabID].gameObject, Vector3.zero, Quaternion.identity).GetComponent<BaseBacteria>();
+                b.gameObject.name = "Bacteria" + typeID;
+                b.transform.SetParent (transform);
+                b.PrefabID = prefabID;
+                b.Position = position;
+                b.SpawnPosition = spawnPosition;
+                b.BacteriaColor = Brararia.Services.Colours.GetUnusedBacteriaColor (typeID);
+                b.OriginalColor = b.BacteriaColor;
+                b.Setup (this);
+                b.TypeID = typeID;
+                b.ID = id;
+                b.Health = health;
+                b.Resistance = resistance;
 
-            if (_bacteriaGroupedByType.ContainsKey (typeID))
-            {
-                _bacteriaGroupedByType [typeID].Add (b);
-            } else
-            {
-                List<BaseBacteria> bacteriaOfType = new List<BaseBacteria> ();
-                bacteriaOfType.Add (b);
-                _bacteriaGroupedByType.Add (typeID, bacteriaOfType);
+                if (_bacteriaGroupedByType.ContainsKey (typeID))
+                {
+                    _bacteriaGroupedByType [typeID].Add (b);
+                } else
+                {
+                    List<BaseBacteria> bacteriaOfType = new List<BaseBacteria> ();
+                    bacteriaOfType.Add (b);
+                    _bacteriaGroupedByType.Add (typeID, bacteriaOfType);
+                }
+
+                _allBacteria.Add (b);
+                _shouldUpdateBacteria = true;
+                NotifyBacteriaOfNewGrowth (typeID, b);
             }
-
-            _allBacteria.Add (b);
-            _shouldUpdateBacteria = true;
-            NotifyBacteriaOfNewGrowth (typeID, b);
         }
     }
 
@@ -481,27 +504,30 @@ public class BacteriaManager : ManagedMonoBehaviour
     /// </summary>
     public bool IsDishFull ()
     {
-        bool dishFull = true;
-
-        if (_allBacteria.Count > 0)
+        lock (_bacteriaLock)
         {
-            _b1 = _allBacteria [0];
+            bool dishFull = true;
 
-            for (int i = 0; i < _allBacteria.Count; i++)
+            if (_allBacteria.Count > 0)
             {
-                _b1 = _allBacteria [i];
-                if (_b1.CanGrowBacteria ())
-                {
-                    dishFull = false;
-                    break;
-                }
-            }
-        } else
-        {
-            dishFull = false;
-        }
+                _b1 = _allBacteria [0];
 
-        return dishFull;
+                for (int i = 0; i < _allBacteria.Count; i++)
+                {
+                    _b1 = _allBacteria [i];
+                    if (_b1.CanGrowBacteria ())
+                    {
+                        dishFull = false;
+                        break;
+                    }
+                }
+            } else
+            {
+                dishFull = false;
+            }
+
+            return dishFull;
+        }
     }
 
     bool CanGrowBacteria (int id)
@@ -680,73 +706,82 @@ public class BacteriaManager : ManagedMonoBehaviour
     /// </summary>
     public int BatheBacteriaInRange (Vector2 center, float range)
     {
-        if (Brararia.Services.Engine.IsForcingTapAndHold ())
+        lock (_bacteriaLock)
         {
+            if (Brararia.Services.Engine.IsForcingTapAndHold ())
+            {
+                if (_allBacteria.Count > 0)
+                {
+                    _b1 = _allBacteria [0];
+
+                    // Iterates backwards because Harm can lead to Remove, which shrinks _allBacteria.
+                    for (int i = _allBacteria.Count - 1; i > -1; i--)
+                    {
+                        _b1 = _allBacteria [i];
+                        if (Vector2.Distance (center, _b1.Position) < range)
+                        {
+                            _b1.Harm (0);
+                        }
+                    }
+                }
+
+                return 0;
+            }
+
+            int killCount = 0;
             if (_allBacteria.Count > 0)
             {
                 _b1 = _allBacteria [0];
 
-                // Iterates backwards because Harm can lead to Remove, which shrinks _allBacteria.
                 for (int i = _allBacteria.Count - 1; i > -1; i--)
                 {
                     _b1 = _allBacteria [i];
                     if (Vector2.Distance (center, _b1.Position) < range)
                     {
-                        _b1.Harm (0);
+                        _b1.BathedInAntibiotics ();                     // No of time antibiotic was applied to bacteria
+                        _b1.Harm (Brararia.Services.Config.antibioticDamageRate);
+                        if (_b1.Health <= 0)
+                        {
+                            killCount += 1;
+                        }
                     }
                 }
             }
 
-            return 0;
+            return killCount;
         }
-
-        int killCount = 0;
-        if (_allBacteria.Count > 0)
-        {
-            _b1 = _allBacteria [0];
-
-            for (int i = _allBacteria.Count - 1; i > -1; i--)
-            {
-                _b1 = _allBacteria [i];
-                if (Vector2.Distance (center, _b1.Position) < range)
-                {
-                    _b1.BathedInAntibiotics ();                     // No of time antibiotic was applied to bacteria
-                    _b1.Harm (Brararia.Services.Config.antibioticDamageRate);
-                    if (_b1.Health <= 0)
-                    {
-                        killCount += 1;
-                    }
-                }
-            }
-        }
-
-        return killCount;
     }
 
     public void KillAllBacteriaDuringTutorial()
     {
-        if (_allBacteria.Count > 0)
+        lock (_bacteriaLock)
         {
-            _b1 = _allBacteria [0];
-
-            for (int i = _allBacteria.Count - 1; i > -1; i--)
+            if (_allBacteria.Count > 0)
             {
-                _b1 = _allBacteria [i];
-                _b1.Harm (_b1.Health);
+                _b1 = _allBacteria [0];
+
+                for (int i = _allBacteria.Count - 1; i > -1; i--)
+                {
+                    _b1 = _allBacteria [i];
+                    _b1.Harm (_b1.Health);
+                }
             }
         }
     }
 
     public void NewAntibioticsResearched()
     {
-        if (_allBacteria.Count > 0)
+        lock (_bacteriaLock)
         {
-            _b1 = _allBacteria [0];
-
-            for (int i = _allBacteria.Count - 1; i > -1; i--)
+            if (_allBacteria.Count > 0)
             {
-                _b1 = _allBacteria [i];
-                _b1.ReduceResistance ();
+                _b1 = _allBacteria [0];
+
+                for (int i = _allBacteria.Count - 1; i > -1; i--)
+                {
+                    _b1 = _allBacteria [i];
+                    _b1.ReduceResistance ();
+                }
             }
         }
     }
@@ -757,16 +792,19 @@ public class BacteriaManager : ManagedMonoBehaviour
     /// </summary>
     public void NewAntibioticsResearchedTutorial()
     {
-        if (_allBacteria.Count > 0)
+        lock (_bacteriaLock)
         {
-            _b1 = _allBacteria [0];
-
-            for (int i = _allBacteria.Count - 1; i > -1; i--)
+            if (_allBacteria.Count > 0)
             {
-                _b1 = _allBacteria [i];
-                _b1.Resistance = 0;
-                _b1.CheckIfResistant (false);
-                _b1.BlockResistance ();
+                _b1 = _allBacteria [0];
+
+                for (int i = _allBacteria.Count - 1; i > -1; i--)
+                {
+                    _b1 = _allBacteria [i];
+                    _b1.Resistance = 0;
+                    _b1.CheckIfResistant (false);
+                    _b1.BlockResistance ();
+                }
             }
         }
     }
@@ -777,30 +815,33 @@ public class BacteriaManager : ManagedMonoBehaviour
     /// </summary>
     public void Remove (BaseBacteria b, bool notify = true)
     {
-        BacteriaDeathObject temp = GetDeathQueueObjectFromPool ();
-        temp.b = b;
-        temp.notify = notify;
-        // Membership is dropped at once even for queued deaths, so counts, overlap checks and
-        // antibiotic passes stop seeing this bacterium before its destroy runs.
-        _allBacteria.Remove (temp.b);
-        _bacteriaGroupedByType [temp.b.TypeID].Remove (temp.b);
-        // When the last member of a type is gone, its colour goes back to the colour service so a
-        // later strain can reuse it.
-        if (_bacteriaGroupedByType [temp.b.TypeID].Count == 0)
+        lock (_bacteriaLock)
         {
-            Brararia.Services.Colours.ReturnBacteriaColor (temp.b.TypeID, temp.b.OriginalColor);
-        }
-        // At most 10 deaths wait in the queue with sound. Past that, or when notify is false, the
-        // bacterium is removed at once and silently, so a mass kill cannot build an unbounded
-        // backlog.
-        if (notify && _deathQueue.Count < 10)
-        {
-            temp.playSound = true;
-            _deathQueue.Add (temp);
-        } else
-        {
-            temp.playSound = false;
-            RemoveObject (temp);
+            BacteriaDeathObject temp = GetDeathQueueObjectFromPool ();
+            temp.b = b;
+            temp.notify = notify;
+            // Membership is dropped at once even for queued deaths, so counts, overlap checks and
+            // antibiotic passes stop seeing this bacterium before its destroy runs.
+            _allBacteria.Remove (temp.b);
+            _bacteriaGroupedByType [temp.b.TypeID].Remove (temp.b);
+            // When the last member of a type is gone, its colour goes back to the colour service so a
+            // later strain can reuse it.
+            if (_bacteriaGroupedByType [temp.b.TypeID].Count == 0)
+            {
+                Brararia.Services.Colours.ReturnBacteriaColor (temp.b.TypeID, temp.b.OriginalColor);
+            }
+            // At most 10 deaths wait in the queue with sound. Past that, or when notify is false, the
+            // bacterium is removed at once and silently, so a mass kill cannot build an unbounded
+            // backlog.
+            if (notify && _deathQueue.Count < 10)
+            {
+                temp.playSound = true;
+                _deathQueue.Add (temp);
+            } else
+            {
+                temp.playSound = false;
+                RemoveObject (temp);
+            }
         }
     }
 
@@ -848,28 +889,31 @@ public class BacteriaManager : ManagedMonoBehaviour
     /// </summary>
     public override void Destroy ()
     {   // Destroy all bacteria
-        // Iterates backwards because Remove shrinks _allBacteria during the loop.
-        for (int i = _allBacteria.Count - 1; i > -1; i--)
+        lock (_bacteriaLock)
         {
-            Remove (_allBacteria [i], false);
-        }
-
-        // This is needed in case there is bacteria growing when back is called!
-        foreach (Transform child in transform)
-        {
-            BaseBacteria go = child.GetComponent<BaseBacteria> ();
-            if (go)
+            // Iterates backwards because Remove shrinks _allBacteria during the loop.
+            for (int i = _allBacteria.Count - 1; i > -1; i--)
             {
-                go.Destroy (BacteriaKilled, false, false);
+                Remove (_allBacteria [i], false);
             }
-        }
 
-        _bacteriaGroupedByType = new Dictionary<int, List<BaseBacteria>> ();
-        _allBacteria = new List<BaseBacteria> ();
-        // Queued deaths were destroyed by the sweep above; left queued, they would later destroy
-        // their objects again after the pool has reused them.
-        _deathQueue.Clear ();
-        _removeFromQueue = false;
+            // This is needed in case there is bacteria growing when back is called!
+            foreach (Transform child in transform)
+            {
+                BaseBacteria go = child.GetComponent<BaseBacteria> ();
+                if (go)
+                {
+                    go.Destroy (BacteriaKilled, false, false);
+                }
+            }
+
+            _bacteriaGroupedByType = new Dictionary<int, List<BaseBacteria>> ();
+            _allBacteria = new List<BaseBacteria> ();
+            // Queued deaths were destroyed by the sweep above; left queued, they would later destroy
+            // their objects again after the pool has reused them.
+            _deathQueue.Clear ();
+            _removeFromQueue = false;
+        }
     }
 
     /// <summary>
@@ -877,8 +921,11 @@ public class BacteriaManager : ManagedMonoBehaviour
     /// </summary>
     public void ClearBacteriaGroups ()
     {   // This is for the Playback! Previous bacteria was destroyed by the Destroy Method and then just need the lists cleared!
-        _bacteriaGroupedByType = new Dictionary<int, List<BaseBacteria>> ();
-        _allBacteria = new List<BaseBacteria> ();
+        lock (_bacteriaLock)
+        {
+            _bacteriaGroupedByType = new Dictionary<int, List<BaseBacteria>> ();
+            _allBacteria = new List<BaseBacteria> ();
+        }
     }
 
     private float QuickDistance(Vector2 a, Vector2 b)

@@ -63,8 +63,10 @@ public class GameColours : Brararia.AbstractStartupObject {
 		{
 			// randomly get existing colour in use
 			List<int> allIds = _usedBacteriaColours.Keys.ToList();
-			// Once the palette is empty colours are shared; throws if no IDs hold one either.
+			// Once the palette is empty colours are shared; throws if no IDs hold one either. The ID
+			// keeps its shared colour, so later lookups give the same one.
 			c = _usedBacteriaColours[allIds[_rand.Next(0, allIds.Count)]];
+			_usedBacteriaColours.Add(bacteriaID, c);
 		}
 
 
@@ -77,8 +79,9 @@ public class GameColours : Brararia.AbstractStartupObject {
 		{
 			_usedBacteriaColours.Remove(bacteriaID);
 		}
-		// Avoids duplicates so a returned colour is not handed out twice.
-		if (!BacteriaColours.Contains(c))
+		// Avoids duplicates so a returned colour is not handed out twice; a colour another ID still
+		// shares stays out of the pool.
+		if (!BacteriaColours.Contains(c) && !_usedBacteriaColours.ContainsValue(c))
 		{
 			BacteriaColours.Add(c);
 		}

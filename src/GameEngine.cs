@@ -1054,9 +1054,10 @@ public class GameEngine : MonoBehaviour
                 if ((Time.realtimeSinceStartup - _brinkTime - _pausedTime) < Brararia.Services.Config.achievementBrinkTimeLimit)
                 {
                     Debug.Log("ESCAPED");
-                    _atBrink = false;
                     Brararia.Services.Achievements.AddToAchievement(AppConfig.AchievementTypes.EscapeFromBrink);
                 }
+                // Escaped in time or not, the next climb to the upper limit starts a new timing.
+                _atBrink = false;
             }
         }
     }

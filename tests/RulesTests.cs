@@ -186,6 +186,37 @@ public class RulesTests
 	}
 
 	[Fact]
+	public void ACellCreatedOrBathedWhileTheBackgroundPassRunsWaitsForItsEnd()
+	{
+		using (Game game = new Game())
+		{
+			BacteriaManager m = Paused(game, true);
+			BaseBacteria a = Place(m, 0f, 0f, 100, Services.Config.maximumResistance - 1);
+			int main = Environment.CurrentManagedThreadId;
+			List<int> seen = new List<int>();
+			System.Threading.ManualResetEventSlim midPass = new System.Threading.ManualResetEventSlim();
+			// Turning resistant on the background pass, the cell holds that pass a while and reads the dish before and after.
+			a.EventDisplayBacteriaResistant += () =>
+			{
+				if (Environment.CurrentManagedThreadId != main && !midPass.IsSet)
+				{
+					seen.Add(m.FullBacteriaCount());
+					midPass.Set();
+					System.Threading.Thread.Sleep(300);
+					seen.Add(m.FullBacteriaCount());
+				}
+			};
+			Services.Config.inherentResistanceRate = 100;
+			Services.Engine.SetPaused(false);
+			Assert.True(midPass.Wait(5000));
+			Place(m, 2f, 0f);
+			m.BatheBacteriaInRange(Vector2.zero, 10f);
+			Assert.Equal(new[] { 1, 1 }, seen);
+			Assert.Equal(2, m.FullBacteriaCount());
+		}
+	}
+
+	[Fact]
 	public void TenDeathsWaitOneAnUpdateTheRestGoSilentlyAndARestartDropsTheQueue()
 	{
 		using (Game game = new Game())

@@ -28,8 +28,12 @@ public class ServicesTests
 			Assert.Equal(size, taken.Distinct().Count());
 			Assert.Empty(colours.BacteriaColours);
 			Assert.Equal(taken[0], colours.GetUnusedBacteriaColor(0));
-			// With the palette empty a new strain shares a colour in use.
-			Assert.Contains(colours.GetUnusedBacteriaColor(size), taken);
+			// With the palette empty a new strain shares a colour in use and keeps it; returned, it stays out of the palette.
+			Color shared = colours.GetUnusedBacteriaColor(size);
+			Assert.Contains(shared, taken);
+			Assert.All(Enumerable.Range(0, 20), i => Assert.Equal(shared, colours.GetUnusedBacteriaColor(size)));
+			colours.ReturnBacteriaColor(size, shared);
+			Assert.Empty(colours.BacteriaColours);
 			colours.ReturnBacteriaColor(2, taken[2]);
 			colours.ReturnBacteriaColor(2, taken[2]);
 			Assert.Equal(taken[2], colours.GetUnusedBacteriaColor(size + 1));

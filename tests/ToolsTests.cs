@@ -96,8 +96,9 @@ public class ToolsTests
 			// Paused, the game view leaves the bar's percent alone.
 			game.Run("click PauseButton");
 			BacteriaBarDisplay bar = Part<BacteriaBarDisplay>("BacteriaBar");
-			// Tiers at 60, 75 and 90 flash every 1.2, 0.8 and 0.4 s; back at the first tier it slows again.
-			Assert.Equal(new[] { 2, 3, 6, 2, 0 }, new[] { 65, 80, 95, 70, 10 }.Select(percent =>
+			// Tiers at 60, 75 and 90 flash every 1.2, 0.8 and 0.4 s; back at the first tier it slows again,
+			// and from any tier straight below the first it stops.
+			Assert.Equal(new[] { 2, 3, 6, 2, 0, 2, 3, 0, 2, 3, 6, 0 }, new[] { 65, 80, 95, 70, 10, 65, 80, 10, 65, 80, 95, 10 }.Select(percent =>
 			{
 				bar.Percent = percent;
 				return Flashes(game, () => bar.BarImage.color.g, 2.3f);
