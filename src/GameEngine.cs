@@ -443,6 +443,8 @@ public class GameEngine : MonoBehaviour
         // Must come before _runningGame is cleared; the flag alone would only end the loop on its
         // next pass.
         StopCoroutine(_updateLoop);
+        // A cleared board's bonus months and refill strains end with the game, so none reach the next.
+        StopAllCoroutines();
         _runningGame = false;
 
         _bacteriaManager.StopGame();

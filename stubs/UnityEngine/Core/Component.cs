@@ -68,6 +68,7 @@ namespace UnityEngine
 		public void StopCoroutine( IEnumerator routine ) { Engine.StopCoroutines( this, c => c._root == routine ); }
 		public void StopCoroutine( string methodName ) { Engine.StopCoroutines( this, c => c._methodName == methodName ); }
 		public void StopCoroutine( Coroutine routine ) { Engine.StopCoroutines( this, c => c == routine ); }
+		public void StopAllCoroutines() { Engine.StopCoroutines( this, c => true ); }
 
 		public void Invoke( string methodName, float time ) { Engine.Invoke( this, methodName, time ); }
 		public void CancelInvoke( string methodName ) { Engine.CancelInvoke( this, methodName ); }
