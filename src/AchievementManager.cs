@@ -164,7 +164,7 @@ public class AchievementManager : AbstractService
 				int percentCompleted = Mathf.RoundToInt(((float)_allAchievements[i].RunningTotal / _allAchievements[i].AchievementData.Target) * 100);
 				if (PlayGamesPlatform.Instance.IsAuthenticated() && !string.IsNullOrEmpty(_allAchievements[i].AchievementData.GooglePlayKey))
 				{
-					Social.ReportProgress(_allAchievements[i].AchievementData.GooglePlayKey, (double)percentCompleted, ProgressReportComplete);
+					Social.ReportProgress(_allAchievements[i].AchievementData.GooglePlayKey, percentCompleted, ProgressReportComplete);
 				}
 			}
 		} 
@@ -179,8 +179,8 @@ public class AchievementManager : AbstractService
 	{
 		if (PlayGamesPlatform.Instance.IsAuthenticated())
 		{
-			// The score is the decimal result cast to long, so any fraction is dropped.
-			Social.ReportScore((long)Brararia.Services.Engine.GetDateLastedAsDecimal(), "YOUR_LEADERBOARD_ID", LeaderBoardCallback);
+			// The score is the whole years lasted.
+			Social.ReportScore(Brararia.Services.Engine.GetDateLastedAsDecimal(), "YOUR_LEADERBOARD_ID", LeaderBoardCallback);
 		} 
 	}
 

@@ -144,7 +144,7 @@ public class AntibioticDistribution : ManagedMonoBehaviour {
 	private float GetPercentSizeOfAntibiotics(){
 		// This reduces to AmountOfAntibiotics, so the result is the used fraction, 1 - amount /
 		// supply. With supply 100 and 25 left it returns 0.75.
-		float resistance = Brararia.Services.Config.antibioticSupplyAmount - ((float)Brararia.Services.Config.antibioticSupplyAmount - (float)AmountOfAntibiotics);
+		float resistance = Brararia.Services.Config.antibioticSupplyAmount - ((float)Brararia.Services.Config.antibioticSupplyAmount - AmountOfAntibiotics);
 		float percentResistance = resistance / Brararia.Services.Config.antibioticSupplyAmount;
 		percentResistance = 1.0f - percentResistance;
 		
@@ -239,8 +239,7 @@ public class AntibioticDistribution : ManagedMonoBehaviour {
 
     public string GetInputReplayData()
     {
-        string json = Json.Serialize(_record);
-        return json;
+        return Json.Serialize(_record);
     }
 	
 	private void Draw(){

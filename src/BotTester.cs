@@ -106,16 +106,14 @@ public class BotTester : AbstractStartupObject
 		//taken from http://mathworld.wolfram.com/DiskPointPicking.html
 		float randAngle			= 0.0f;
 		float randRadius		= 0.0f;
-		float squareRad			= 0.0f;
 		float x					= 0.0f;
 		float y					= 0.0f;
 
 		randAngle				= Random.Range( 0.0f, 1.0f ) * Mathf.PI * 2.0f;
 		randRadius				= Mathf.Sqrt( Random.Range( 0.0f, 1.0f ) ) * _petridish.Radius;
 
-		squareRad				= randRadius;
-		x 						= squareRad * Mathf.Cos( randAngle );
-		y 						= squareRad * Mathf.Sin( randAngle );
+		x 						= randRadius * Mathf.Cos( randAngle );
+		y 						= randRadius * Mathf.Sin( randAngle );
 
 		returnPoint				= new Vector2( x, y );
 

@@ -13,7 +13,7 @@ public class CircleBacteriaDisplay :BacteriaDisplay {
 	/// </summary>
 	public override void CreateBacteriaShape(){
 		if (Shape == null) {
-			Shape = transform.FindChild ("Shape") as Transform;
+			Shape = transform.FindChild ("Shape");
 			_sprite = Shape.FindChild("Color").GetComponent<SpriteRenderer>();
 			_localScale = _sprite.transform.localScale;
 		} else {
@@ -44,7 +44,7 @@ public class CircleBacteriaDisplay :BacteriaDisplay {
 
 			Shape.localScale = Vector3.zero;
 			Shape.DOScale (Vector2.one, 0.8f)
-				.SetEase(ScaleCurve as AnimationCurve)
+				.SetEase(ScaleCurve)
 				.OnComplete(AnimationComplete);
 		}
 	}

@@ -110,8 +110,7 @@ public class GameColours : Brararia.AbstractStartupObject {
 
 	public Color GetNextAntibioticColour()
 	{
-		int index = _lastColorCount;
-		return AntibioticColours[index];
+		return AntibioticColours[_lastColorCount];
 	}
 
 	public void ResetAntibioticColours()

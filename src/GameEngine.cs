@@ -397,7 +397,7 @@ public class GameEngine : MonoBehaviour
             {
                 for (int i = 0; i < obj.list.Count; i++)
                 {
-                    JSONObject j = (JSONObject)obj.list[i];
+                    JSONObject j = obj.list[i];
     
                     ReadInputData(j);
                 }
@@ -629,7 +629,7 @@ public class GameEngine : MonoBehaviour
     {
         RecordBacteriaSpawn(id);
 
-        int enduranceVal = _difficultyManager.GetEnduranceValueAtTime((float)_monthTime / (float)Brararia.Services.Config.graphDurationGame);
+        int enduranceVal = _difficultyManager.GetEnduranceValueAtTime((float)_monthTime / Brararia.Services.Config.graphDurationGame);
         _bacteriaManager.CreateBacteria(id, enduranceVal, force);
     }
 
@@ -737,7 +737,7 @@ public class GameEngine : MonoBehaviour
 
         // Virulence is read as seconds and divided by seconds per update to get frames, e.g. 2 s
         // at 0.05 gives 40 frames.
-        info.TimeBetweenBacteria = _difficultyManager.GetVirulenceValueAtTime((float)_monthTime / (float) Brararia.Services.Config.graphDurationGame) / _framesPerSecond;
+        info.TimeBetweenBacteria = _difficultyManager.GetVirulenceValueAtTime((float)_monthTime / Brararia.Services.Config.graphDurationGame) / _framesPerSecond;
         info.LastTimeStamp = _totalFrames;
         info.ID = _ids++;
         _bacteria.Add(info);
@@ -836,7 +836,7 @@ public class GameEngine : MonoBehaviour
                 AllBacteriaCleared();
             }
 
-            float val = _difficultyManager.GetSpawnValueAtTime((float)_monthTime / (float)Brararia.Services.Config.graphDurationGame);
+            float val = _difficultyManager.GetSpawnValueAtTime((float)_monthTime / Brararia.Services.Config.graphDurationGame);
             int actualFrame = Mathf.RoundToInt(val);
 
             if (_spawnFrames >= actualFrame)

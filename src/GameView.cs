@@ -271,7 +271,7 @@ public class GameView : AbstractView {
             _pertriDish.UpdateLoop();
 
             // Antibiotics left as a whole percentage of the full supply, e.g. 30 of 120 gives 25.
-            _antibioticBar.Percent = (int)Mathf.RoundToInt((float)_antibioticDistribution.AmountOfAntibiotics / (float)Brararia.Services.Config.antibioticSupplyAmount * 100);
+            _antibioticBar.Percent = Mathf.RoundToInt((float)_antibioticDistribution.AmountOfAntibiotics / Brararia.Services.Config.antibioticSupplyAmount * 100);
             _bacteriaBar.Percent = Brararia.Services.Engine.BacteriaPercent();
             _currentMonth.text = "" + Brararia.Services.Engine.GetCurrentMonthNumber();
             _currentYear.text = "/" + Brararia.Services.Engine.GetCurrentYear();
@@ -284,13 +284,11 @@ public class GameView : AbstractView {
 				_nextResearchPointMonthText.alignment = TextAnchor.UpperCenter;
                 _nextResearchPointMonthText.text = monthsUntilMilestone.ToString();
                 // Singular only for exactly one month.
-                var research = monthsUntilMilestone == 1 ? Brararia.Services.CMS.GetLocalisedString(CMSConstants.ContentKey.month_singular) : Brararia.Services.CMS.GetLocalisedString(CMSConstants.ContentKey.month_plural);
-                _nextResearchPointYearText.text = research;
+                _nextResearchPointYearText.text = monthsUntilMilestone == 1 ? Brararia.Services.CMS.GetLocalisedString(CMSConstants.ContentKey.month_singular) : Brararia.Services.CMS.GetLocalisedString(CMSConstants.ContentKey.month_plural);
                 Color nextResearch = Brararia.Services.Colours.GetNextAntibioticColour();
 				_nextResearchIcon.color = nextResearch;
-                var textColour = nextResearch;
-				_nextResearchPointYearText.color = textColour;
-				_nextResearchPointMonthText.color = textColour;
+				_nextResearchPointYearText.color = nextResearch;
+				_nextResearchPointMonthText.color = nextResearch;
             } else {
 				_monthTextRect.sizeDelta = new Vector2(450, _monthTextRect.sizeDelta.y);
 				_nextResearchPointMonthText.alignment = TextAnchor.UpperRight;

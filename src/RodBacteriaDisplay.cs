@@ -22,7 +22,7 @@ public class RodBacteriaDisplay : BacteriaDisplay {
 		if (Shape == null) {
 			_startHeight = Height;
 			_startWidth = Width;
-			Shape = transform.FindChild ("Shape") as Transform;
+			Shape = transform.FindChild ("Shape");
 			_sprite = Shape.FindChild("Color").GetComponent<SpriteRenderer>();
 		} else {
 			Height = _startHeight;

@@ -81,7 +81,7 @@ namespace Brararia
 			
 			service.Setup();
 			
-			return service as I;
+			return service;
 		}
 
 		/// <summary>
@@ -95,7 +95,7 @@ namespace Brararia
 			if( service == null )
 			{
 				Debug.LogError( "Could not find the service of type: " + typeof( T ).Name + " Please attach to a gameobejct" );
-				return null as T;
+				return null;
 			}
 
 			service.transform.SetParent( transform );

@@ -33,7 +33,7 @@ namespace Brararia.Games
 			_items.Add(PaginationPrefab);
 			for(int i = 1; i < noOfItems; i++) //prefab counts as first instance
 			{
-				GameObject instance = Instantiate(PaginationPrefab.gameObject) as GameObject;
+				GameObject instance = Instantiate(PaginationPrefab.gameObject);
 				instance.transform.SetParent(transform);
 				instance.transform.localScale = Vector3.one;
 				_items.Add(instance.GetComponent<PaginationItem>());
