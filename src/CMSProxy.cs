@@ -44,12 +44,12 @@ public class CMSProxy : AbstractService, ICMS
 	{
 		_cmsLoaderRuntime = GetComponent<CMSLoaderRuntime>();
 		
-		LoadContentFromJSON(Resources.Load("CMS/" + "Content.json").ToString());
+		LoadContentFromJSON(Resources.Load(CMSLoader.RESOURCES_CONTENT_JSON).ToString());
 		
 		_allConfigSheets = new AllConfigSheets();		
-		_allConfigSheets.Config = LoadFromJSON<ConfigVO>(Resources.Load("CMS/" + "Config.json").ToString());
-		_allConfigSheets.Levels = LoadListFromJSON<LevelVO>(Resources.Load("CMS/" + "Levels.json").ToString());
-		_allConfigSheets.Achievements = LoadListFromJSON<AchievementsVO>(Resources.Load("CMS/" + "Achievements.json").ToString());
+		_allConfigSheets.Config = LoadFromJSON<ConfigVO>(Resources.Load(CMSLoader.RESOURCES_PATH + "Config.json").ToString());
+		_allConfigSheets.Levels = LoadListFromJSON<LevelVO>(Resources.Load(CMSLoader.RESOURCES_PATH + "Levels.json").ToString());
+		_allConfigSheets.Achievements = LoadListFromJSON<AchievementsVO>(Resources.Load(CMSLoader.RESOURCES_PATH + "Achievements.json").ToString());
 	}
 
 	private void LoadContentFromJSON(string jsonData)
@@ -118,7 +118,7 @@ public class CMSProxy : AbstractService, ICMS
 		{
 			// Reloads the bundled content lazily if a lookup arrives before Setup has deserialised
 			// it.
-			_deserialisedContentJSON = Json.Deserialize(Resources.Load("CMS/" + "Content.json").ToString()) as IDictionary;
+			_deserialisedContentJSON = Json.Deserialize(Resources.Load(CMSLoader.RESOURCES_CONTENT_JSON).ToString()) as IDictionary;
 			
 			if (_deserialisedContentJSON == null)
 			{
@@ -241,7 +241,7 @@ public class CMSProxy : AbstractService, ICMS
 	/// </summary>
 	static public string GetLocalisedStringStatic(string key) 
 	{
-		string localisedText = "! MISSING !";
+		string localisedText = CMSConfig.MISSING_STRING;
 		
 		if (KeyExistsStatic(key))
 		{
@@ -254,7 +254,7 @@ public class CMSProxy : AbstractService, ICMS
 			  return "CMS ID set to none";
 			}			
 			
-			string allJSONTest = Resources.Load("CMS/" + "Content.json").ToString();
+			string allJSONTest = Resources.Load(CMSLoader.RESOURCES_CONTENT_JSON).ToString();
 
 			var alldeserialisedContent = Json.Deserialize(allJSONTest) as IDictionary;
 			if (alldeserialisedContent == null)
@@ -284,7 +284,7 @@ public class CMSProxy : AbstractService, ICMS
 			if (localisedText == null)
 			{
 				Debug.LogError("Could not find text for key '" + key);
-				localisedText = "! MISSING !";
+				localisedText = CMSConfig.MISSING_STRING;
 			}
 			
 			foreach (var localisation in COLORS)
@@ -304,7 +304,7 @@ public class CMSProxy : AbstractService, ICMS
 
 	public string GetLocalisedString(string key)
 	{
-		string localisedText = "! MISSING !";
+		string localisedText = CMSConfig.MISSING_STRING;
 		
 		if (KeyExists(key))
 		{
@@ -331,7 +331,7 @@ public class CMSProxy : AbstractService, ICMS
 		if (key == CMSConstants.ContentKey.none)
 		{
 			Debug.LogError("Key is still set to the default value of CMSConstants.ContentKey.none.");
-			return "! MISSING !";
+			return CMSConfig.MISSING_STRING;
 		}
 		
 		var deserialisedContent = GetDictionaryForLanguage(language);
@@ -339,14 +339,14 @@ public class CMSProxy : AbstractService, ICMS
 		if (deserialisedContent == null)
 		{
 			Debug.LogError("Can't access JSON data because JSON field '" + language + "' could not be found");
-			return "! MISSING !";
+			return CMSConfig.MISSING_STRING;
 		}
 
 		var deserialisedText = deserialisedContent[key.ToString()];
 		if (deserialisedText == null)
 		{
 			Debug.LogError("Object returned for key '" + key + "' and language '" + language + "' is null. Maybe the spreadsheet is missing this language or that key has not been translated?");
-			return "! MISSING !";
+			return CMSConfig.MISSING_STRING;
 		}
 
 		string localisedText = deserialisedText.ToString();
@@ -354,7 +354,7 @@ public class CMSProxy : AbstractService, ICMS
 		if (localisedText == null)
 		{
 			Debug.LogError("Could not find text for key '" + key);
-			return "! MISSING !";
+			return CMSConfig.MISSING_STRING;
 		}
 		
 		return ParseStringColourFormatting(localisedText);

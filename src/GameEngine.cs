@@ -199,7 +199,7 @@ public class GameEngine : MonoBehaviour
 
         // True whenever the key exists at all, whatever its value, so any stored firstPlay skips
         // the tutorial.
-        if (Brararia.Services.Data.HasKey("firstPlay") || Brararia.Services.Data.GetInt("firstPlay") == 1)
+        if (Brararia.Services.Data.HasKey(AppConfig.FIRST_TIME_PLAY_KEY) || Brararia.Services.Data.GetInt(AppConfig.FIRST_TIME_PLAY_KEY) == 1)
         {
             if (!_replayTutorial)
             {
@@ -337,7 +337,7 @@ public class GameEngine : MonoBehaviour
 
     public void TutorialCompleted()
     {
-        Brararia.Services.Data.SetInt("firstPlay", 1);
+        Brararia.Services.Data.SetInt(AppConfig.FIRST_TIME_PLAY_KEY, 1);
 
         if (!_playbackMode)
         {
@@ -532,11 +532,11 @@ public class GameEngine : MonoBehaviour
                 }
 
                 //check lose condition
-                if (BacteriaPercent() >= 100 || _bacteriaManager.IsDishFull() || Input.GetKeyDown(KeyCode.Escape))
+                if (BacteriaPercent() >= AppConfig.MAX_PERCENT || _bacteriaManager.IsDishFull() || Input.GetKeyDown(KeyCode.Escape))
                 {
                     // Needs more than 100 bacteria before the game ends, so Escape or a full dish
                     // early in play does nothing.
-                    if (_bacteriaManager.TotalBacteria > 100)
+                    if (_bacteriaManager.TotalBacteria > AppConfig.MIN_BACTERIA_TO_END_GAME_WITH)
                     {
                         // Pins the count at the maximum so the end screen shows a full dish.
                         _bacteriaManager.TotalBacteria = Brararia.Services.Config.maxBacteria;
@@ -1001,14 +1001,14 @@ public class GameEngine : MonoBehaviour
         int months = GetMonthsLasted();
         int years = GetYearsLasted();
 
-        int highestYear = Brararia.Services.Data.GetInt("longestYear");
-        int highestMonth = Brararia.Services.Data.GetInt("longestMonth");
+        int highestYear = Brararia.Services.Data.GetInt(AppConfig.LONGEST_DATE_YEAR_KEY);
+        int highestMonth = Brararia.Services.Data.GetInt(AppConfig.LONGEST_DATE_MONTH_KEY);
 
         // Compared as a year/month pair, not as total months, to fit the two stored keys.
         if (years > highestYear || (years == highestYear && months > highestMonth))
         {
-            Brararia.Services.Data.SetInt("longestMonth", months);
-            Brararia.Services.Data.SetInt("longestYear", years);
+            Brararia.Services.Data.SetInt(AppConfig.LONGEST_DATE_MONTH_KEY, months);
+            Brararia.Services.Data.SetInt(AppConfig.LONGEST_DATE_YEAR_KEY, years);
             Brararia.Services.Data.Save();
 
             Brararia.Services.Achievements.UploadHighscoreToLeaderboards();

@@ -79,7 +79,7 @@ public class HelpView : SuperbugsView
 		if (Services.Engine.InGame())
 		{
 			SObject data = new SObject ();
-			data.AddBool ("ShowTutorial", true);
+			data.AddBool (AreYouSurePopup.SHOW_TUTORIAL, true);
 			SendDataToView<AreYouSurePopup> (data);
 			RequestOverlay<AreYouSurePopup> ();
 		}

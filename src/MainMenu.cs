@@ -45,10 +45,10 @@ public class MainMenu : SuperbugsView
     /// </summary>
     private void SetHighScore()
     {
-        if (Services.Data.HasKey("longestMonth"))
+        if (Services.Data.HasKey(AppConfig.LONGEST_DATE_MONTH_KEY))
         {
-            int months = Services.Data.GetInt("longestMonth");
-            int years = Services.Data.GetInt("longestYear");
+            int months = Services.Data.GetInt(AppConfig.LONGEST_DATE_MONTH_KEY);
+            int years = Services.Data.GetInt(AppConfig.LONGEST_DATE_YEAR_KEY);
 
             // Only exactly 1 takes the singular word, so 0 years reads as plural, e.g. "0 years 3
             // months".

@@ -63,7 +63,7 @@ public class ResultsView : SuperbugsView
 
 	void SetBestText()
 	{
-		_bestDate.text = GetResultText (Services.Data.GetInt("longestMonth"), Services.Data.GetInt("longestYear"));
+		_bestDate.text = GetResultText (Services.Data.GetInt(AppConfig.LONGEST_DATE_MONTH_KEY), Services.Data.GetInt(AppConfig.LONGEST_DATE_YEAR_KEY));
 	}
 
 	/// <summary>

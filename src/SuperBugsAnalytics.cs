@@ -47,7 +47,7 @@ public class SuperBugsAnalytics : AbstractService {
         string e = GAME_STARTED;
         Dictionary<string, object> eventAttributes = new Dictionary<string, object>();
         // A stored firstPlay value of 0 is reported as a first-time player.
-        eventAttributes.Add(FIRST_TIME_PLAYING, Services.Data.GetInt("firstPlay") == 0 ? "TRUE" : "FALSE");
+        eventAttributes.Add(FIRST_TIME_PLAYING, Services.Data.GetInt(AppConfig.FIRST_TIME_PLAY_KEY) == 0 ? "TRUE" : "FALSE");
         Analytics.CustomEvent(e, eventAttributes);
     }
 

@@ -87,7 +87,7 @@ namespace Brararia.Games {
             _blockUpdate = _perfectlyCenter;
 
             // A single item never scrolls; drags are ignored and release only snaps.
-            if (_amountToCreate > 1) {
+            if (_amountToCreate > MAX_ITEMS_BEFORE_SCROLL) {
                 _canScroll = true;
             }
             
