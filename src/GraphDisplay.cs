@@ -192,21 +192,21 @@ public class GraphDisplay : MonoBehaviour
 		// show every 12 months (every year)
 		int ticksPerPoint = 12;
 		int ticksPerYear = 1;
-		int stats = Brararia.Services.Engine.GetYearsLasted();
-		int stats2 = Brararia.Services.Engine.GetTotalMonthsLasted();
+		int yearsLasted = Brararia.Services.Engine.GetYearsLasted();
+		int monthsLasted = Brararia.Services.Engine.GetTotalMonthsLasted();
 		int graphYear = System.DateTime.Now.Year;
 
 		int additionalYears = 0;
 
 		// set label and tick distance
-		if (stats <= 10)
+		if (yearsLasted <= 10)
 		{
 			ticksPerPoint = 12;
 			ticksPerYear = 1;
 		}
 		else
 		{
-			int y = Mathf.FloorToInt((stats - 1) / 50f);
+			int y = Mathf.FloorToInt((yearsLasted - 1) / 50f);
 			y = (y + 1) * 5;
 			ticksPerPoint *= y;
 			ticksPerYear *= y;
@@ -218,11 +218,11 @@ public class GraphDisplay : MonoBehaviour
 
 		// Integer division: 120 months at 12 per label gives 10 labels, 30 units apart at width
 		// 300.
-		float deltaY =  GraphWidth / (stats2 / ticksPerPoint);
+		float labelSpacing =  GraphWidth / (monthsLasted / ticksPerPoint);
 
 		int currentMonth = System.DateTime.Now.Month;
 
-		for (int i = 0; i < stats2; i++)
+		for (int i = 0; i < monthsLasted; i++)
 		{
 			if (index % ticksPerPoint == 0 ||
 			    i == 0)
@@ -244,15 +244,15 @@ public class GraphDisplay : MonoBehaviour
 				rect.anchoredPosition = new Vector2(xPos, clone.GetComponent<RectTransform>().anchoredPosition.y);
 				rect.localScale = Vector3.one;
 
-				xPos += deltaY;
+				xPos += labelSpacing;
 
 				additionalYears += ticksPerYear;
 
 				// Once past the run length or the right edge, this label becomes the final year
 				// pinned at the right edge, and no more labels are made.
-				if (additionalYears > stats || xPos > (GraphStartX + GraphWidth))
+				if (additionalYears > yearsLasted || xPos > (GraphStartX + GraphWidth))
 				{
-					text.text = (graphYear + stats).ToString();
+					text.text = (graphYear + yearsLasted).ToString();
 					rect.anchoredPosition = new Vector2(GraphStartX + GraphWidth, clone.GetComponent<RectTransform>().anchoredPosition.y);
 					break;
 				}

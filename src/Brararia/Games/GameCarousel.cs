@@ -371,11 +371,11 @@ namespace Brararia.Games {
                         // Clamp keeps the divisor at least 1.
                         int touchCount = Mathf.Clamp(_trackers.Count, 1, _trackers.Count);
                         float distanceMoved = VerticalScroll ? Mathf.Abs(tracker.Position.y - tracker.StartPosition.y) : Mathf.Abs(tracker.Position.x - tracker.StartPosition.x);
-                        float clickThreshold = distanceMoved / touchCount;
+                        float distancePerTouch = distanceMoved / touchCount;
 
                         // Movement under ClickThreshold pixels counts as a tap; more counts as a
                         // fling.
-                        if (clickThreshold < ClickThreshold) {
+                        if (distancePerTouch < ClickThreshold) {
                             Ray ray = _inputCamera.ScreenPointToRay(tracker.Position);
                             RaycastHit infoHit;
                             Physics.Raycast(ray, out infoHit);
