@@ -203,7 +203,7 @@ public class BacteriaManager : ManagedMonoBehaviour
 
             // The sleep is the engine's per-frame value × 1000 ms. Example: a value of 0.033 gives
             // about 33 ms.
-            System.Threading.Thread.Sleep (Mathf.RoundToInt (Brararia.Services.Engine.GetFramesPerSecond() * 1000));
+            System.Threading.Thread.Sleep (Mathf.RoundToInt (Brararia.Services.Engine.GetSecondsPerUpdate() * 1000));
         }
     }
 

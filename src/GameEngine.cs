@@ -37,7 +37,7 @@ public class GameEngine : MonoBehaviour
 
     private bool _runningGame;
     private bool _paused;
-    private float _framesPerSecond;
+    private float _secondsPerUpdate;
     private float _time;
     private int _monthTime;
     private int _frameCounter;
@@ -86,7 +86,7 @@ public class GameEngine : MonoBehaviour
 
     public int GetCurrentFrame() { return _totalFrames; }
 
-    public float GetFramesPerSecond() { return _framesPerSecond; }
+    public float GetSecondsPerUpdate() { return _secondsPerUpdate; }
 
     /// <summary>
     /// Integer division when TotalBacteria and maxBacteria are both int: any count below
@@ -171,8 +171,8 @@ public class GameEngine : MonoBehaviour
         _bacteria = new List<BacteriaInfo>();
         _unusedBacteriaInfo = new List<BacteriaInfo>();
 
-        // Despite the name this holds seconds per update, e.g. updatesPerSecond 20 gives 0.05.
-        _framesPerSecond = 1f / Brararia.Services.Config.updatesPerSecond;
+        // With updatesPerSecond 20 this is 0.05.
+        _secondsPerUpdate = 1f / Brararia.Services.Config.updatesPerSecond;
 
         _tutorial = GetComponent<TutorialEngine>();
         _tutorial.Setup(this);
@@ -551,7 +551,7 @@ public class GameEngine : MonoBehaviour
 
             // Shortens the next wait by however late this pass ran, e.g. 0.05 s planned, 0.01 s
             // late, gives a 0.04 s wait. A lag longer than one period gives a negative wait.
-            _deltaTime = _framesPerSecond;
+            _deltaTime = _secondsPerUpdate;
             if (_totalFrames > 1 && _anticipatedFrameTime < Time.realtimeSinceStartup)
             {
                 _deltaTime -= (Time.realtimeSinceStartup - _anticipatedFrameTime);
@@ -737,7 +737,7 @@ public class GameEngine : MonoBehaviour
 
         // Virulence is read as seconds and divided by seconds per update to get frames, e.g. 2 s
         // at 0.05 gives 40 frames.
-        info.TimeBetweenBacteria = _difficultyManager.GetVirulenceValueAtTime((float)_monthTime / Brararia.Services.Config.graphDurationGame) / _framesPerSecond;
+        info.TimeBetweenBacteria = _difficultyManager.GetVirulenceValueAtTime((float)_monthTime / Brararia.Services.Config.graphDurationGame) / _secondsPerUpdate;
         info.LastTimeStamp = _totalFrames;
         info.ID = _ids++;
         _bacteria.Add(info);
@@ -770,7 +770,7 @@ public class GameEngine : MonoBehaviour
             AdvanceMonth();
         }
 
-        _time += _framesPerSecond;
+        _time += _secondsPerUpdate;
         _totalFrames++;
     }
 
